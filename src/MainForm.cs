@@ -1,0 +1,978 @@
+/*
+ * Drives the main window's Usenet side. The search button starts a background thread that walks
+ * every active server and its active groups through a ScanSession. Each header callback takes the
+ * first address from the From field, drops excluded domains and duplicates, and appends new ones
+ * with a server#group source. Grid rows wrap NntpServerInfo and GroupEntry objects in their Tag,
+ * so a toggle must update both the row and the tagged object. The shared isRunning flag is the
+ * stop request and urlTable holds the addresses already seen, so resetSearch must clear both
+ * before each run.
+ */
+#pragma warning disable 109
+
+using System;
+using System.Text.RegularExpressions;
+using System.Threading;
+using System.Windows.Forms;
+
+public sealed partial class MainForm : Form {
+
+	/// <summary>
+	/// Shared setter pattern: called off the UI thread, the method re-enters itself through the
+	/// synchronous Invoke and returns, so the control is only touched on the thread that owns it.
+	/// </summary>
+	private void SetFilterSaveEnabled(bool enabled) {
+		if (this.InvokeRequired) {
+			this.Invoke(new MethodInvoker(delegate { SetFilterSaveEnabled(enabled); }));
+			return;
+		}
+		filterSaveButton.Enabled = enabled;
+	}
+	private void SetFilterExportEnabled(bool enabled) {
+		if (this.InvokeRequired) {
+			this.Invoke(new MethodInvoker(delegate { SetFilterExportEnabled(enabled); }));
+			return;
+		}
+		filterExportButton.Enabled = enabled;
+	}
+
+	private void SetLogLabel9Visible(bool visible) {
+		if (this.InvokeRequired) {
+			this.Invoke(new MethodInvoker(delegate { SetLogLabel9Visible(visible); }));
+			return;
+		}
+		logStatusLabel9.Visible = visible;
+	}
+	private void SetLogLabel10Visible(bool visible) {
+		if (this.InvokeRequired) {
+			this.Invoke(new MethodInvoker(delegate { SetLogLabel10Visible(visible); }));
+			return;
+		}
+		logStatusLabel10.Visible = visible;
+	}
+	private void SetHistoryStatusText(string text) {
+		if (this.InvokeRequired) {
+			this.Invoke(new MethodInvoker(delegate { SetHistoryStatusText(text); }));
+			return;
+		}
+		historyStatusLabel1.Text = text;
+	}
+	private void SetLogLabel6Visible(bool visible) {
+		if (this.InvokeRequired) {
+			this.Invoke(new MethodInvoker(delegate { SetLogLabel6Visible(visible); }));
+			return;
+		}
+		logStatusLabel6.Visible = visible;
+	}
+
+	/// <summary>
+	/// Builds an entry for the account list. number must be a decimal integer string, because
+	/// int.Parse throws on anything else, an empty string included.
+	/// </summary>
+	private void AddAccountEmail(string number, string email, string name, string account) {
+		EmailExtractor.EmailEntry article;
+
+		if (this.InvokeRequired) {
+			this.Invoke(new MethodInvoker(delegate { AddAccountEmail(number, email, name, account); }));
+		} else {
+			article = new EmailExtractor.EmailEntry();
+			article.Number = int.Parse(number);
+			article.Email = email;
+			article.Name = name;
+			article.Account = account;
+			ResultStore.AccountEmails().Add(article);
+		}
+
+		// Reached on both branches. After a marshalled call the calling thread pumps messages here
+		// too, and the UI thread has already pumped once inside the inner call.
+		Application.DoEvents();
+		Application.DoEvents();
+	}
+	private void SetLogLabel7Visible(bool visible) {
+		if (this.InvokeRequired) {
+			this.Invoke(new MethodInvoker(delegate { SetLogLabel7Visible(visible); }));
+			return;
+		}
+		logStatusLabel7.Visible = visible;
+	}
+	/// <summary>
+	/// Unlike the early-return setters, the detail and log text setters pump messages twice after
+	/// every update, including on the calling thread when the update was marshalled.
+	/// </summary>
+	private void SetDetailLabel7Visible(bool visible) {
+		if (this.InvokeRequired) {
+			this.Invoke(new MethodInvoker(delegate { SetDetailLabel7Visible(visible); }));
+		} else {
+			detailStatusLabel7.Visible = visible;
+		}
+		Application.DoEvents();
+		Application.DoEvents();
+	}
+	private void SetDetailStatusText(string text) {
+		if (this.InvokeRequired) {
+			this.Invoke(new MethodInvoker(delegate { SetDetailStatusText(text); }));
+		} else {
+			detailStatusLabel1.Text = text;
+		}
+		Application.DoEvents();
+		Application.DoEvents();
+	}
+
+	/// <summary>
+	/// Works like AddAccountEmail but records the source file and pumps messages only once; the
+	/// same int.Parse rule applies to number.
+	/// </summary>
+	private void AddExtractedEmail(string number, string email, string name, string file) {
+		EmailExtractor.EmailEntry article;
+
+		if (this.InvokeRequired) {
+			this.Invoke(new MethodInvoker(delegate { AddExtractedEmail(number, email, name, file); }));
+		} else {
+			article = new EmailExtractor.EmailEntry();
+			article.Number = int.Parse(number);
+			article.Email = email;
+			article.Name = name;
+			article.File = file;
+			ResultStore.ExtractedEmails().Add(article);
+		}
+
+		Application.DoEvents();
+	}
+	private void SetDetailLabel4Text(string text) {
+		if (this.InvokeRequired) {
+			this.Invoke(new MethodInvoker(delegate { SetDetailLabel4Text(text); }));
+		} else {
+			detailStatusLabel4.Text = text;
+		}
+		Application.DoEvents();
+		Application.DoEvents();
+	}
+
+	private void SetLogStatusText(string text) {
+		if (this.InvokeRequired) {
+			this.Invoke(new MethodInvoker(delegate { SetLogStatusText(text); }));
+		} else {
+			logStatusLabel1.Text = text;
+		}
+		Application.DoEvents();
+		Application.DoEvents();
+	}
+
+	private void SetDetailLabel6Text(string text) {
+		if (this.InvokeRequired) {
+			this.Invoke(new MethodInvoker(delegate { SetDetailLabel6Text(text); }));
+		} else {
+			detailStatusLabel6.Text = text;
+		}
+		Application.DoEvents();
+		Application.DoEvents();
+	}
+
+	/// <summary>
+	/// Marshalling means the clear always runs on the form's thread, whichever thread asks for it.
+	/// </summary>
+	private void ClearFilteredEmails() {
+		if (this.InvokeRequired) {
+			this.Invoke(new MethodInvoker(ClearFilteredEmails));
+			return;
+		}
+
+		ResultStore.FilteredEmails().Clear();
+	}
+
+	/// <summary>
+	/// Always shows the asterisk icon. When the call is marshalled, the calling thread waits until
+	/// the user closes the box.
+	/// </summary>
+	private void ShowMessage(string text, string caption, MessageBoxButtons buttons) {
+		if (this.InvokeRequired) {
+			this.Invoke(new MethodInvoker(delegate { ShowMessage(text, caption, buttons); }));
+			return;
+		}
+
+		MessageBox.Show(this, text, caption, buttons, MessageBoxIcon.Asterisk);
+	}
+
+	private void OnEnableThreadCount(object sender, EventArgs e) {
+		if (this.InvokeRequired) {
+			this.Invoke(new MethodInvoker(delegate { OnEnableThreadCount(sender, e); }));
+			return;
+		}
+		optionsThreadCount.Enabled = true;
+	}
+	private void OnDisableThreadCount(object sender, EventArgs e) {
+		if (this.InvokeRequired) {
+			this.Invoke(new MethodInvoker(delegate { OnDisableThreadCount(sender, e); }));
+			return;
+		}
+		optionsThreadCount.Enabled = false;
+	}
+
+	/// <summary>
+	/// The button caption selects the action. '&amp;Search' starts a run; any other caption, such
+	/// as the 'Stop' set below, only raises isRunning, which the search loop and header callback
+	/// read as a request to stop.
+	/// </summary>
+	private void OnSearchButtonClick(object sender, EventArgs e) {
+		Thread thread;
+
+		if (nntpCheckButton.Text == "&Search") {
+			// Refuses to start unless at least one checked server has at least one checked group.
+			if (!AppConfig.AppContext.NNTPServers.IsAtLeastOneServerAndOneGroupChecked()) {
+				MessageBox.Show(this, ResourceStrings.Get(-1138358388), string.Empty, MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
+				return;
+			}
+			// Runs before the thread starts and lowers isRunning and empties urlTable. Without it,
+			// an earlier stop would end the new run at once and old addresses would be skipped as
+			// duplicates.
+			resetSearch();
+			SetNntpStatusText(ResourceStrings.Get(-1138358307));
+			// Shows the wait label and locks the other grids' buttons until RunNntpSearch restores
+			// them at the end.
+			SetWaitVisible(true);
+			SetNntpStopEnabled(false);
+			SetNntpClearEnabled(false);
+			SetGridButtonsEnabled(false);
+			SetResultsButtonsEnabled(false);
+
+			thread = new Thread(new ThreadStart(RunNntpSearch));
+			// As a background thread, it does not keep the process alive if the form closes
+			// mid-search.
+			thread.IsBackground = true;
+			thread.Start();
+
+			nntpCheckButton.Text = "Stop";
+			nntpCheckButton.Image = ImageResources.GetStopImage();
+			Application.DoEvents();
+			return;
+		}
+		isRunning = true;
+	}
+
+	/// <summary>
+	/// Invoke moves the whole walk onto the UI thread, and the started thread only waits on it. The
+	/// frequent Application.DoEvents calls let the Stop click and repaints through while headers
+	/// arrive.
+	/// </summary>
+	private void RunNntpSearch() {
+		ScanSession lib;
+		string msg;
+
+		if (this.InvokeRequired) {
+			this.Invoke(new MethodInvoker(RunNntpSearch));
+			return;
+		}
+		try {
+			// Servers are visited in list order. Each active server that has groups gets its own
+			// session, which is connected once and closed with bye after its active groups are
+			// read.
+			foreach (NntpServerInfo server in AppConfig.AppContext.NNTPServers) {
+				Application.DoEvents();
+				try {
+					// isRunning is tested before each server and each group, so a stop takes
+					// effect at the next boundary and the group being read finishes first.
+					if (isRunning) {
+						break;
+					}
+
+					if (server.active && server.Groups.Count > 0) {
+						// The empty catch blocks skip any server whose session throws, including
+						// during connect, and the loop moves on to the next server.
+						try {
+							lib = new ScanSession();
+							lib.addEachNnthdrReceivedHandler(
+								new ProgressHandler(OnArticleHeaderReceived));
+
+							lib.initialize(
+								server.NewsServer,
+								server.Port);
+
+							// When connect returns false, no groups are read and bye is not sent.
+							if (lib.connect()) {
+								foreach (GroupEntry group in server.Groups) {
+									if (isRunning) {
+										break;
+									}
+
+									if (group.active) {
+										lib.setNewsGroup(group.NewsGroup);
+										// data reads the group's headers, and each header raises
+										// OnArticleHeaderReceived through the handler registered
+										// above.
+										lib.data();
+										Application.DoEvents();
+									}
+								}
+								lib.bye();
+							}
+						} catch {
+						}
+					}
+				} catch {
+				}
+				Application.DoEvents();
+			}
+		} catch {
+		}
+
+		Application.DoEvents();
+
+		SetWaitVisible(false);
+		SetNntpStopEnabled(true);
+		SetNntpClearEnabled(true);
+		SetGridButtonsEnabled(true);
+		SetResultsButtonsEnabled(true);
+
+		// If isRunning is still true here, the run ended because Stop was requested rather than
+		// because every server was finished.
+		if (isRunning)
+			msg = "Server Test Stopped.";
+		else
+			msg = "Ensure searching completed.";
+
+		ShowMessage(msg, string.Empty, MessageBoxButtons.OK);
+
+		SetNntpStatusText(msg);
+
+		// Restores the caption that OnSearchButtonClick tests, so the next click starts a new run.
+		nntpCheckButton.Text = "&Search";
+		nntpCheckButton.Image = ImageResources.GetSearchImage();
+	}
+
+	private void SetGridButtonsEnabled(bool enabled) {
+		if (this.InvokeRequired) {
+			this.Invoke(new MethodInvoker(delegate { SetGridButtonsEnabled(enabled); }));
+			return;
+		}
+		gridRefreshButton.Enabled = enabled;
+		gridClearButton.Enabled = enabled;
+		gridSaveButton.Enabled = enabled;
+		gridExportButton.Enabled = enabled;
+		gridLoadButton.Enabled = enabled;
+	}
+	private void SetResultsButtonsEnabled(bool enabled) {
+		if (this.InvokeRequired) {
+			this.Invoke(new MethodInvoker(delegate { SetResultsButtonsEnabled(enabled); }));
+			return;
+		}
+		resultsStartButton.Enabled = enabled;
+		resultsStopButton.Enabled = enabled;
+		resultsSaveButton.Enabled = enabled;
+		resultsClearButton.Enabled = enabled;
+		resultsRefreshButton.Enabled = enabled;
+	}
+	private void SetNntpClearEnabled(bool enabled) {
+		if (this.InvokeRequired) {
+			this.Invoke(new MethodInvoker(delegate { SetNntpClearEnabled(enabled); }));
+			return;
+		}
+		nntpClearButton.Enabled = enabled;
+	}
+	private void SetNntpStopEnabled(bool enabled) {
+		if (this.InvokeRequired) {
+			this.Invoke(new MethodInvoker(delegate { SetNntpStopEnabled(enabled); }));
+			return;
+		}
+		nntpStopButton.Enabled = enabled;
+	}
+
+	private void OnArticleHeaderReceived(object sender, EmailExtractor.ArticleHeader e) {
+		MatchCollection matches;
+		string email;
+		string source;
+
+		if (this.InvokeRequired) {
+			this.Invoke(new MethodInvoker(delegate { OnArticleHeaderReceived(sender, e); }));
+			return;
+		}
+		try {
+			// Headers that arrive after a stop request are ignored.
+			if (isRunning) {
+				return;
+			}
+
+			// The lock guards the check-then-add below so one address cannot be added twice. The
+			// finally block releases it, even on the early return for an excluded address.
+			Monitor.Enter(urlTable.SyncRoot);
+			try {
+				matches = EmailMatcher.Matches(e.From);
+				if (matches.Count > 0) {
+					email = matches[0].Value.ToString().ToLower().Trim();
+					source = e.NewsServer + '#' + e.NewsGroup;
+
+					// Excluded addresses are never put in urlTable, so every later header carrying
+					// one is checked again.
+					if (AppConfig.AppContext.ExcludedDomains.IsExcluded(email)) {
+						return;
+					}
+
+					if (!urlTable.ContainsKey(email)) {
+						urlTable.Add(email, string.Empty);
+						// Because this code already runs on the UI thread, Invoke executes
+						// AddNntpEmail at once while the lock is still held.
+						this.Invoke(new MethodInvoker(delegate { AddNntpEmail(email, source); }));
+					}
+				}
+			} finally {
+				Monitor.Exit(urlTable.SyncRoot);
+			}
+		} catch {
+		}
+		Application.DoEvents();
+	}
+	/// <summary>
+	/// Saving needs at least one collected address and a registration. Unregistered users get the
+	/// registration dialog and nothing is saved.
+	/// </summary>
+	private void OnSaveEmails(object sender, EventArgs e) {
+		if (ResultStore.NntpEmails().Count > 0) {
+			if (!ActivationChecker.IsRegistered()) {
+				var saveRegisterForm = new RegistrationForm();
+				saveRegisterForm.ShowDialog(this);
+				return;
+			}
+			var saveAdverice = new AccountListDialog();
+			saveAdverice.extractedEmails = ResultStore.NntpEmails();
+			saveAdverice.ShowDialog(this);
+			return;
+		}
+		var msg = "All email address list is empty.";
+		MessageBox.Show(this, msg, string.Empty, MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
+	}
+
+	private void OnResetSearch(object sender, EventArgs e) {
+		resetSearch();
+	}
+
+	/// <summary>
+	/// Resets everything a run depends on: both address tables, the stop flag, the collected list
+	/// and the status labels.
+	/// </summary>
+	private void resetSearch() {
+		if (this.InvokeRequired) {
+			this.Invoke(new MethodInvoker(resetSearch));
+			return;
+		}
+		urlTable.Clear();
+		failedUrlTable.Clear();
+		isRunning = false;
+
+		ResultStore.NntpEmails().Clear();
+
+		SetNntpLabel6Text("");
+		SetNntpLabel4Text("");
+		SetNntpStatusText("1- Create searching list");
+		SetWaitVisible(false);
+	}
+
+	private void SetWaitVisible(bool visible) {
+		if (this.InvokeRequired) {
+			this.Invoke(new MethodInvoker(delegate { SetWaitVisible(visible); }));
+			return;
+		}
+		logStatusLabel8.Visible = visible;
+		Application.DoEvents();
+	}
+
+	private void SetNntpStatusText(string text) {
+		if (this.InvokeRequired) {
+			this.Invoke(new MethodInvoker(delegate { SetNntpStatusText(text); }));
+			return;
+		}
+		nntpStatusLabel1.Text = text;
+		Application.DoEvents();
+	}
+
+	private void SetNntpLabel4Text(string text) {
+		if (this.InvokeRequired) {
+			this.Invoke(new MethodInvoker(delegate { SetNntpLabel4Text(text); }));
+			return;
+		}
+		nntpStatusLabel4.Text = text;
+		Application.DoEvents();
+	}
+
+	private void SetNntpLabel6Text(string text) {
+		if (this.InvokeRequired) {
+			this.Invoke(new MethodInvoker(delegate { SetNntpLabel6Text(text); }));
+			return;
+		}
+		nntpStatusLabel6.Text = text;
+		Application.DoEvents();
+	}
+
+	/// <summary>
+	/// A server is added only when the dialog is confirmed. The new entry goes to the end of the
+	/// configured list, and then the view and the button states are refreshed.
+	/// </summary>
+	private void OnAddServer(object sender, EventArgs e) {
+		ServerEditDialog newsServerPropertiesForm =
+			new ServerEditDialog(ServerEditDialog.DialogMode.Add);
+
+		if (newsServerPropertiesForm.ShowDialog(this) == DialogResult.OK) {
+			string newsServer = newsServerPropertiesForm.GetNewsServer();
+			int port = newsServerPropertiesForm.GetPort();
+			NntpServerInfo server = new NntpServerInfo(newsServer, port);
+			AppConfig.AppContext.NNTPServers.Add(server);
+			RefreshNntpServers();
+			RefreshApp();
+		}
+	}
+
+	/// <summary>
+	/// Deletes the checked servers. A new list keeps every server whose active flag is false and
+	/// replaces the configured list, so the removed servers' groups go with them.
+	/// </summary>
+	private void OnDeleteActiveServers(object sender, EventArgs e) {
+		string allServers = "All Servers";
+		string message =
+			allServers + " and all of their groups will be deleted!" + "\r\n" +
+			"Are you sure ?";
+		if (DialogResult.No == MessageBox.Show(this, message, "New Server",
+			MessageBoxButtons.YesNo, MessageBoxIcon.Asterisk)) {
+			return;
+		}
+		this.Cursor = Cursors.WaitCursor;
+		try {
+			EmailExtractor.NNTPServers servers = new EmailExtractor.NNTPServers();
+			foreach (NntpServerInfo server in AppConfig.AppContext.NNTPServers) {
+				if (!server.active)
+					servers.Add(server);
+			}
+			AppConfig.AppContext.NNTPServers = servers;
+			RefreshNntpServers();
+			// Rebuilds the group rows for whichever server row is now selected.
+			UpdateAfterNewEntry();
+			RefreshApp();
+		} finally {
+			this.Cursor = Cursors.Default;
+		}
+	}
+
+	private void OnSelectAllServers(object sender, EventArgs e) {
+		CheckOrUncheckAll(true);
+	}
+	/// <summary>
+	/// Sets both the row entry's Active and the tagged NntpServerInfo's active flag, so the view
+	/// and the configuration agree; ResetBindings then redraws every row.
+	/// </summary>
+	private void CheckOrUncheckAll(bool check) {
+		NntpServerInfo server;
+
+		if (this.InvokeRequired) {
+			this.Invoke(new MethodInvoker(delegate { CheckOrUncheckAll(check); }));
+			return;
+		}
+		foreach (EmailExtractor.NntpEntry entry in ResultStore.Servers()) {
+			entry.Active = check;
+			server = (NntpServerInfo)entry.Tag;
+			server.active = check;
+		}
+		menuBindingSource.ResetBindings(true);
+		this.RefreshApp();
+	}
+
+	private void OnDeselectAllServers(object sender, EventArgs e) {
+		if (this.InvokeRequired) {
+			this.Invoke(new MethodInvoker(delegate { OnDeselectAllServers(sender, e); }));
+			return;
+		}
+		CheckOrUncheckAll(false);
+	}
+
+	/// <summary>
+	/// Loading replaces the whole server list, so existing servers trigger a Yes/No warning first.
+	/// A failure in Load is shown with its message and leaves the current list in place.
+	/// </summary>
+	private void OnLoadServers(object sender, EventArgs e) {
+		if (AppConfig.AppContext.NNTPServers.Count > 0) {
+			DialogResult result = MessageBox.Show(this,
+				ResourceStrings.Get(-1138358593),
+				ResourceStrings.Get(-1138360046),
+				MessageBoxButtons.YesNo,
+				MessageBoxIcon.Warning);
+			if (result == DialogResult.No)
+				return;
+		}
+		this.Cursor = Cursors.WaitCursor;
+		try {
+			try {
+				AppConfig.AppContext.NNTPServers = ServerLoader.Load().Servers;
+				RefreshNntpServers();
+				RefreshApp();
+			} catch (Exception ex) {
+				MessageBox.Show(this, ResourceStrings.Get(-1138360014) + ex.Message,
+					ResourceStrings.Get(-1138359968),
+					MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
+			}
+		} finally {
+			this.Cursor = Cursors.Default;
+		}
+	}
+
+	private void RefreshApp() {
+		if (this.InvokeRequired) {
+			this.Invoke(new MethodInvoker(RefreshApp));
+			return;
+		}
+		UpdateButtonsState();
+		UpdateGroupButtonsState();
+		Application.DoEvents();
+	}
+
+	/// <summary>
+	/// Counts the checked cells in column 0 of EmailGrid and sets three buttons. No rows disables
+	/// all three; none checked enables only save; all checked enables export and clear but not
+	/// save; a mix enables all three. For example, 4 rows with 2 checked falls to the last case.
+	/// </summary>
+	private void UpdateButtonsState() {
+		int activeServers;
+		int total_servers;
+		DataGridViewCheckBoxCell checkBoxCell;
+
+		if (this.InvokeRequired) {
+			this.Invoke(new MethodInvoker(UpdateButtonsState));
+			return;
+		}
+		activeServers = 0;
+		total_servers = EmailGrid.Rows.Count;
+		foreach (DataGridViewRow row in
+			this.EmailGrid.Rows) {
+			checkBoxCell = (DataGridViewCheckBoxCell)row.Cells[0];
+			// The cell value's text is parsed, so it must read True or False.
+			if (bool.Parse(checkBoxCell.Value.ToString())) {
+				activeServers++;
+			}
+		}
+		if (total_servers == 0) {
+			this.gridSaveButton.Enabled = false;
+			this.gridExportButton.Enabled = false;
+			this.gridClearButton.Enabled = false;
+			return;
+		}
+		if (activeServers == 0) {
+			this.gridSaveButton.Enabled = true;
+			this.gridExportButton.Enabled = false;
+			this.gridClearButton.Enabled = false;
+			return;
+		}
+		if (total_servers == activeServers) {
+			this.gridSaveButton.Enabled = false;
+			this.gridExportButton.Enabled = true;
+			this.gridClearButton.Enabled = true;
+			return;
+		}
+		this.gridSaveButton.Enabled = true;
+		this.gridExportButton.Enabled = true;
+		this.gridClearButton.Enabled = true;
+	}
+	/// <summary>
+	/// Applies the same rules as UpdateButtonsState to GroupGrid and the results save, clear and
+	/// stop buttons. For example, 5 rows with all 5 checked disables save and enables clear and
+	/// stop.
+	/// </summary>
+	private void UpdateGroupButtonsState() {
+		int activeGroups;
+		int total_groups;
+		DataGridViewCheckBoxCell checkBoxCell;
+
+		if (this.InvokeRequired) {
+			this.Invoke(new MethodInvoker(UpdateGroupButtonsState));
+			return;
+		}
+		activeGroups = 0;
+		total_groups = GroupGrid.Rows.Count;
+		foreach (DataGridViewRow row in
+			this.GroupGrid.Rows) {
+			checkBoxCell = (DataGridViewCheckBoxCell)row.Cells[0];
+			if (bool.Parse(checkBoxCell.Value.ToString())) {
+				activeGroups++;
+			}
+		}
+		if (total_groups == 0) {
+			this.resultsSaveButton.Enabled = false;
+			this.resultsClearButton.Enabled = false;
+			this.resultsStopButton.Enabled = false;
+			return;
+		}
+		if (activeGroups == 0) {
+			this.resultsSaveButton.Enabled = true;
+			this.resultsClearButton.Enabled = false;
+			this.resultsStopButton.Enabled = false;
+			return;
+		}
+		if (total_groups == activeGroups) {
+			this.resultsSaveButton.Enabled = false;
+			this.resultsClearButton.Enabled = true;
+			this.resultsStopButton.Enabled = true;
+			return;
+		}
+		this.resultsSaveButton.Enabled = true;
+		this.resultsClearButton.Enabled = true;
+		this.resultsStopButton.Enabled = true;
+	}
+
+	/// <summary>
+	/// Adds a group to the server selected in EmailGrid. The GroupEntry goes into the server's
+	/// Groups, a row entry tagged with it goes into the displayed group list, and then the
+	/// configuration is saved.
+	/// </summary>
+	private void OnAddGroup(object sender, EventArgs e) {
+		if (EmailGrid.SelectedRows.Count > 0) {
+			EmailExtractor.NntpEntry entry =
+				(EmailExtractor.NntpEntry)EmailGrid.SelectedRows[0].DataBoundItem;
+			NntpServerInfo server = (NntpServerInfo)entry.Tag;
+
+			GroupEditDialog groupForm =
+				new GroupEditDialog(GroupEditDialog.DialogMode.Add, server);
+
+			if (DialogResult.OK == groupForm.ShowDialog(this)) {
+				GroupEntry newsGroup = new GroupEntry(groupForm.GetNewsGroup());
+				server.Groups.Add(newsGroup);
+
+				EmailExtractor.NntpEntry entry2 = new EmailExtractor.NntpEntry();
+				entry2.Tag = newsGroup;
+				entry2.Active = newsGroup.active;
+				entry2.NewsGroup = newsGroup.NewsGroup;
+				ResultStore.Groups().Add(entry2);
+
+				emailBindingSource.ResetBindings(true);
+				AppConfig.Save();
+				RefreshApp();
+			}
+		}
+	}
+
+	/// <summary>
+	/// Removes the selected server's checked groups by keeping only the inactive ones, saves, and
+	/// rebuilds the rows. With no server selected nothing is removed, although the confirmation has
+	/// already been shown.
+	/// </summary>
+	private void OnDeleteActiveGroups(object sender, EventArgs e) {
+		if (DialogResult.No == MessageBox.Show(this,
+			ResourceStrings.Get(-1138359923),
+			ResourceStrings.Get(-1138359869),
+			MessageBoxButtons.YesNo, MessageBoxIcon.Asterisk)) {
+			return;
+		}
+		this.Cursor = Cursors.WaitCursor;
+		try {
+			if (EmailGrid.SelectedRows.Count > 0) {
+				EmailExtractor.NntpEntry entry =
+					(EmailExtractor.NntpEntry)EmailGrid.SelectedRows[0].DataBoundItem;
+				NntpServerInfo server = (NntpServerInfo)entry.Tag;
+
+				EmailExtractor.NewsGroups groups = new EmailExtractor.NewsGroups();
+				foreach (GroupEntry group in server.Groups) {
+					if (!group.active)
+						groups.Add(group);
+				}
+				server.Groups = groups;
+				AppConfig.Save();
+				UpdateAfterNewEntry();
+				RefreshApp();
+			}
+		} finally {
+			this.Cursor = Cursors.Default;
+		}
+	}
+
+	private void OnSelectAllGroups(object sender, EventArgs e) {
+		CheckOrUncheckAllGroups(true);
+	}
+	private void CheckOrUncheckAllGroups(bool check) {
+		GroupEntry group;
+
+		if (this.InvokeRequired) {
+			this.Invoke(new MethodInvoker(delegate { CheckOrUncheckAllGroups(check); }));
+			return;
+		}
+		foreach (EmailExtractor.NntpEntry entry in ResultStore.Groups()) {
+			entry.Active = check;
+			group = (GroupEntry)entry.Tag;
+			group.active = check;
+		}
+		emailBindingSource.ResetBindings(true);
+		this.RefreshApp();
+	}
+	private void OnDeselectAllGroups(object sender, EventArgs e) {
+		CheckOrUncheckAllGroups(false);
+	}
+
+	/// <summary>
+	/// Fetches the selected server's full group list. If the server already has groups, a Yes/No
+	/// warning appears and No cancels the fetch. The session is kept in searchOptions so that
+	/// OnGroupReceived can detach itself from it.
+	/// </summary>
+	private void OnRetrieveGroups(object sender, EventArgs e) {
+		if (EmailGrid.SelectedRows.Count > 0) {
+			EmailExtractor.NntpEntry entry =
+				(EmailExtractor.NntpEntry)EmailGrid.SelectedRows[0].DataBoundItem;
+			NntpServerInfo server = (NntpServerInfo)entry.Tag;
+
+			if (server.Groups.Count > 0) {
+				var message =
+					"Group(s) are exist,\r\n";
+				message +=
+					"Are you sure for deleting the selected news server ?";
+				DialogResult result = MessageBox.Show(this, message,
+					"News server manager",
+					MessageBoxButtons.YesNo,
+					MessageBoxIcon.Warning);
+				if (result == DialogResult.No)
+					return;
+			}
+
+			Cursor = Cursors.WaitCursor;
+			try {
+				searchOptions = new ScanSession();
+				searchOptions.addParsedArgsEventHandlers(
+					new ParsedArgsEventHandler(OnGroupReceived));
+
+				try {
+					// Only the displayed group rows are cleared. server.Groups keeps its entries,
+					// so the received groups are appended to them.
+					ResultStore.Groups().Clear();
+
+					searchOptions.initialize(
+						server.NewsServer,
+						server.Port);
+				} catch {
+				}
+				// connect sits outside the inner try blocks, so an exception from it reaches the
+				// caller after finally has reset the cursor.
+				searchOptions.connect();
+				try {
+					// list drives the callbacks: each group name returned raises OnGroupReceived.
+					searchOptions.list();
+				} catch {
+				}
+			} finally {
+				Cursor = Cursors.Default;
+			}
+		}
+	}
+	private void OnGroupReceived(string newsServer, string newsGroupName) {
+		NntpServerInfo server;
+		GroupEntry newsGroup;
+		EmailExtractor.NntpEntry entry2;
+
+		if (this.InvokeRequired) {
+			this.Invoke(new MethodInvoker(delegate { OnGroupReceived(newsServer, newsGroupName); }));
+			return;
+		}
+		// pageDepthLimit counts down across callbacks, and only the call that brings it to exactly
+		// zero detaches the handler. That call still adds its own group below; for example,
+		// starting at 3, the third call reaches zero, detaches, and adds its group.
+		if (--pageDepthLimit == 0) {
+			searchOptions.removeParsedArgsEventHandlers(
+				new ParsedArgsEventHandler(OnGroupReceived));
+		}
+
+		if (EmailGrid.SelectedRows.Count > 0) {
+			server = (NntpServerInfo)((EmailExtractor.NntpEntry)EmailGrid.SelectedRows[0].DataBoundItem).Tag;
+			// Names are kept only while the selected server row matches the host that sent them.
+			// Once the selection moves to another server, the handler detaches instead.
+			if (newsServer == server.NewsServer) {
+				newsGroup = new GroupEntry(newsGroupName);
+				server.Groups.Add(newsGroup);
+				entry2 = new EmailExtractor.NntpEntry();
+				entry2.Tag = newsGroup;
+				entry2.Active = newsGroup.active;
+				entry2.NewsGroup = newsGroup.NewsGroup;
+				ResultStore.Groups().Add(entry2);
+				// The count comes from server.Groups, so it includes any groups the server held
+				// before the fetch.
+				groupCountLabel.Text = server.Groups.Count.ToString();
+			} else {
+				searchOptions.removeParsedArgsEventHandlers(
+					new ParsedArgsEventHandler(OnGroupReceived));
+			}
+		}
+		Application.DoEvents();
+	}
+
+	/// <summary>
+	/// Rebuilds the displayed group rows from the selected server's Groups, tags each row with its
+	/// GroupEntry, and rebinds emailBindingSource to the new list. Without a selection the rows are
+	/// left as they were.
+	/// </summary>
+	private void UpdateAfterNewEntry() {
+		NntpServerInfo server;
+		GroupList<EmailExtractor.NntpEntry> list;
+
+		if (this.InvokeRequired) {
+			this.Invoke(new MethodInvoker(UpdateAfterNewEntry));
+			return;
+		}
+		if (EmailGrid.SelectedRows.Count > 0) {
+			EmailExtractor.NntpEntry entry =
+				(EmailExtractor.NntpEntry)EmailGrid.SelectedRows[0].DataBoundItem;
+			server = (NntpServerInfo)entry.Tag;
+
+			groupCountLabel.Text = string.Empty;
+
+			ResultStore.Groups().Clear();
+
+			list = new GroupList<EmailExtractor.NntpEntry>();
+
+			foreach (GroupEntry group in server.Groups) {
+				EmailExtractor.NntpEntry newEntry = new EmailExtractor.NntpEntry();
+				newEntry.Tag = group;
+				newEntry.Active = group.active;
+				newEntry.NewsGroup = group.NewsGroup;
+				list.Add(newEntry);
+			}
+			ResultStore.SetGroups(list);
+
+			emailBindingSource.DataSource =
+				ResultStore.Groups();
+
+			groupCountLabel.Text =
+				ResultStore.Groups().Count.ToString();
+		}
+		Application.DoEvents();
+	}
+
+	private void newsGroupManger_SelectionChanged(object sender, EventArgs e) {
+		UpdateAfterNewEntry();
+	}
+
+	#region newsGroupMangerDataGridView
+
+	/// <summary>
+	/// Enables the selected group in both its row and its GroupEntry, saves the configuration,
+	/// refreshes only that row, and then recounts the button states.
+	/// </summary>
+	private void enableNewsGroupButton_Click(object sender, EventArgs e) {
+		if (GroupGrid.SelectedRows.Count > 0) {
+			EmailExtractor.NntpEntry entry =
+				(EmailExtractor.NntpEntry)GroupGrid.SelectedRows[0].DataBoundItem;
+			entry.Active = true;
+			GroupEntry group = (GroupEntry)entry.Tag;
+			group.active = true;
+			AppConfig.Save();
+			emailBindingSource.ResetCurrentItem();
+			RefreshApp();
+		}
+	}
+
+	/// <summary>
+	/// Mirrors the enable handler, writing false to the row, the GroupEntry and the saved
+	/// configuration.
+	/// </summary>
+	private void disableNewsGroupButton_Click(object sender, EventArgs e) {
+		if (GroupGrid.SelectedRows.Count > 0) {
+			EmailExtractor.NntpEntry entry =
+				(EmailExtractor.NntpEntry)GroupGrid.SelectedRows[0].DataBoundItem;
+			entry.Active = false;
+			GroupEntry group = (GroupEntry)entry.Tag;
+			group.active = false;
+			AppConfig.Save();
+			emailBindingSource.ResetCurrentItem();
+			RefreshApp();
+		}
+	}
+
+	#endregion
+}
+#pragma warning restore 109
