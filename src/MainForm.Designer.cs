@@ -1,0 +1,289 @@
+/*
+ * The main window's controls: a menu, the Usenet, Mail accounts and Options tabs and a status
+ * strip. Button roles follow UpdateButtonsState and UpdateGroupButtonsState.
+ */
+using System;
+using System.Collections;
+using System.ComponentModel;
+using System.Drawing;
+using System.Windows.Forms;
+
+public sealed partial class MainForm
+{
+	private IContainer components;
+	private bool isRunning;
+	private Hashtable urlTable = new Hashtable();
+	private Hashtable failedUrlTable = new Hashtable();
+	private ScanSession searchOptions;
+	private int pageDepthLimit;
+
+	private BindingSource menuBindingSource;
+	private BindingSource emailBindingSource;
+	private BindingSource accountBindings;
+	private DataGridView EmailGrid;
+	private DataGridView GroupGrid;
+	private DataGridView accountGrid;
+	private DataGridView nntpEmailGrid;
+	private DataGridView accountEmailGrid;
+	private ContextMenuStrip nntpContextMenu;
+	private ToolStripMenuItem checkNntpMenuItem;
+	private ToolStripMenuItem removeNntpMenuItem;
+	private ContextMenuStrip emailContextMenu;
+	private ToolStripMenuItem copyEmailMenuItem;
+	private ToolStripMenuItem deleteEmailMenuItem;
+	private Button gridRefreshButton;
+	private Button gridLoadButton;
+	private Button gridSaveButton;
+	private Button gridExportButton;
+	private Button gridClearButton;
+	private Button resultsStartButton;
+	private Button resultsRefreshButton;
+	private Button resultsSaveButton;
+	private Button resultsClearButton;
+	private Button resultsStopButton;
+	private Button nntpCheckButton;
+	private Button nntpStopButton;
+	private Button nntpClearButton;
+	private Button importButton;
+	private Button crawlButton;
+	private Button filterSaveButton;
+	private Button filterExportButton;
+	private NumericUpDown optionsThreadCount;
+	private Label entryCountLabel;
+	private Label groupCountLabel;
+	private Label nntpStatusLabel1;
+	private Label nntpStatusLabel4;
+	private Label nntpStatusLabel6;
+	private Label logStatusLabel1;
+	private Label logStatusLabel6;
+	private Label logStatusLabel7;
+	private Label logStatusLabel8;
+	private Label logStatusLabel9;
+	private Label logStatusLabel10;
+	private ToolStripStatusLabel detailStatusLabel1;
+	private ToolStripStatusLabel detailStatusLabel4;
+	private ToolStripStatusLabel detailStatusLabel6;
+	private ToolStripStatusLabel detailStatusLabel7;
+	private ToolStripStatusLabel historyStatusLabel1;
+
+	public MainForm()
+	{
+		InitializeComponent();
+		menuBindingSource.DataSource = ResultStore.Servers();
+		emailBindingSource.DataSource = ResultStore.Groups();
+		GroupList<AccountEntry> accounts = new GroupList<AccountEntry>();
+		foreach (Account account in AppConfig.AppContext.mAccounts)
+		{
+			AccountEntry entry = new AccountEntry();
+			entry.Active = account.Checked;
+			entry.ServerName = account.Host;
+			entry.UserName = account.User;
+			accounts.Add(entry);
+		}
+		accountBindings.DataSource = accounts;
+		RefreshNntpServers();
+		resetSearch();
+		// Ticks and removals that don't save at once are kept when the window closes.
+		FormClosed += delegate { AppConfig.Save(); };
+	}
+
+	private void InitializeComponent()
+	{
+		components = new Container();
+		menuBindingSource = new BindingSource(components);
+		emailBindingSource = new BindingSource(components);
+		accountBindings = new BindingSource(components);
+
+		checkNntpMenuItem = NewItem("Enable", EnableSelectedServer);
+		removeNntpMenuItem = NewItem("Disable", DisableSelectedServer);
+		nntpContextMenu = new ContextMenuStrip(components);
+		nntpContextMenu.Items.AddRange(new ToolStripItem[] { checkNntpMenuItem, removeNntpMenuItem, NewItem("Remove", RemoveSelectedServer) });
+		copyEmailMenuItem = NewItem("Enable", enableNewsGroupButton_Click);
+		deleteEmailMenuItem = NewItem("Disable", disableNewsGroupButton_Click);
+		emailContextMenu = new ContextMenuStrip(components);
+		emailContextMenu.Items.AddRange(new ToolStripItem[] { copyEmailMenuItem, deleteEmailMenuItem, NewItem("Remove", DeleteSelectedGroup) });
+
+		EmailGrid = NewGrid(menuBindingSource, "Active", "", "NewsServer", "Server", "Port", "Port");
+		EmailGrid.MouseDown += HandleServerGridMouseDown;
+		EmailGrid.SelectionChanged += newsGroupManger_SelectionChanged;
+		GroupGrid = NewGrid(emailBindingSource, "Active", "", "NewsGroup", "Group");
+		GroupGrid.MouseDown += HandleGroupGridMouseDown;
+		accountGrid = NewGrid(accountBindings, "Active", "", "ServerName", "Server", "UserName", "User");
+		accountGrid.MouseDown += HandleAccountGridMouseDown;
+		accountGrid.DataBindingComplete += RefreshButtonStates;
+		nntpEmailGrid = NewGrid(new BindingSource(ResultStore.NntpEmails(), null), "Number", "#", "Email", "E-mail", "Account", "Source");
+		accountEmailGrid = NewGrid(new BindingSource(ResultStore.AccountEmails(), null), "Number", "#", "Email", "E-mail", "Name", "Name", "Account", "Account");
+
+		gridRefreshButton = NewButton("Add server", OnAddServer);
+		gridLoadButton = NewButton("Load servers", OnLoadServers);
+		gridSaveButton = NewButton("Select all", OnSelectAllServers);
+		gridExportButton = NewButton("Deselect all", OnDeselectAllServers);
+		gridClearButton = NewButton("Delete checked", OnDeleteActiveServers);
+		resultsStartButton = NewButton("Add group", OnAddGroup);
+		resultsRefreshButton = NewButton("Retrieve groups", OnRetrieveGroups);
+		resultsSaveButton = NewButton("Select all", OnSelectAllGroups);
+		resultsClearButton = NewButton("Deselect all", OnDeselectAllGroups);
+		resultsStopButton = NewButton("Delete checked", OnDeleteActiveGroups);
+		nntpCheckButton = NewButton("&Search", OnSearchButtonClick);
+		nntpCheckButton.Image = ImageResources.GetSearchImage();
+		nntpCheckButton.TextImageRelation = TextImageRelation.ImageBeforeText;
+		nntpStopButton = NewButton("Save addresses", OnSaveEmails);
+		nntpClearButton = NewButton("Reset", OnResetSearch);
+		importButton = NewButton("Import", null);
+		crawlButton = NewButton("Crawl", OnCrawlAccounts);
+		filterSaveButton = NewButton("Save", null);
+		filterExportButton = NewButton("Export", null);
+
+		entryCountLabel = NewLabel();
+		groupCountLabel = NewLabel();
+		nntpStatusLabel1 = NewLabel();
+		nntpStatusLabel4 = NewLabel();
+		nntpStatusLabel6 = NewLabel();
+		logStatusLabel1 = NewLabel();
+		logStatusLabel6 = NewLabel();
+		logStatusLabel7 = NewLabel();
+		logStatusLabel8 = NewLabel();
+		logStatusLabel8.Text = "Please wait...";
+		logStatusLabel9 = NewLabel();
+		logStatusLabel10 = NewLabel();
+
+		TableLayoutPanel usenet = NewTable(2);
+		usenet.Controls.Add(Row(gridRefreshButton, gridLoadButton, gridSaveButton, gridExportButton, gridClearButton, entryCountLabel), 0, 0);
+		usenet.Controls.Add(Row(resultsStartButton, resultsRefreshButton, resultsSaveButton, resultsClearButton, resultsStopButton, groupCountLabel), 1, 0);
+		usenet.Controls.Add(EmailGrid, 0, 1);
+		usenet.Controls.Add(GroupGrid, 1, 1);
+		usenet.Controls.Add(Row(nntpCheckButton, nntpStopButton, nntpClearButton, nntpStatusLabel1, nntpStatusLabel4, nntpStatusLabel6, logStatusLabel8), 0, 2);
+		usenet.Controls.Add(nntpEmailGrid, 0, 3);
+		usenet.SetColumnSpan(usenet.GetControlFromPosition(0, 2), 2);
+		usenet.SetColumnSpan(nntpEmailGrid, 2);
+
+		TableLayoutPanel mail = NewTable(1);
+		mail.Controls.Add(Row(importButton, crawlButton, logStatusLabel1, logStatusLabel6, logStatusLabel7, logStatusLabel9, logStatusLabel10), 0, 0);
+		mail.Controls.Add(accountGrid, 0, 1);
+		mail.Controls.Add(accountEmailGrid, 0, 3);
+
+		RadioButton singleThread = new RadioButton();
+		singleThread.Text = "One thread";
+		singleThread.Checked = true;
+		singleThread.Click += OnDisableThreadCount;
+		RadioButton threads = new RadioButton();
+		threads.Text = "Threads:";
+		threads.Click += OnEnableThreadCount;
+		optionsThreadCount = new NumericUpDown();
+		optionsThreadCount.Minimum = 1;
+		optionsThreadCount.Enabled = false;
+
+		TabControl tabs = new TabControl();
+		tabs.Dock = DockStyle.Fill;
+		tabs.TabPages.Add(NewPage("Usenet", usenet));
+		tabs.TabPages.Add(NewPage("Mail accounts", mail));
+		tabs.TabPages.Add(NewPage("Options", Row(singleThread, threads, optionsThreadCount)));
+
+		detailStatusLabel1 = new ToolStripStatusLabel();
+		detailStatusLabel4 = new ToolStripStatusLabel();
+		detailStatusLabel6 = new ToolStripStatusLabel();
+		detailStatusLabel7 = new ToolStripStatusLabel();
+		historyStatusLabel1 = new ToolStripStatusLabel();
+		StatusStrip status = new StatusStrip();
+		status.Items.AddRange(new ToolStripItem[] { detailStatusLabel1, detailStatusLabel4, detailStatusLabel6, detailStatusLabel7, historyStatusLabel1 });
+
+		ToolStripMenuItem file = new ToolStripMenuItem("&File");
+		file.DropDownItems.AddRange(new ToolStripItem[] { NewItem("&Settings...", ShowSettingsDialog), NewItem("E&xit", ExitApplication) });
+		ToolStripMenuItem help = new ToolStripMenuItem("&Help");
+		help.DropDownItems.AddRange(new ToolStripItem[] {
+			NewItem("&Homepage", OpenHomepage), NewItem("&Support", OpenSupportPage), NewItem("&Website", OpenWebsite),
+			NewItem("Check for &updates", CheckForUpdates), NewItem("&License", ShowLicenseDialog), NewItem("&About", ShowAboutDialog) });
+		MenuStrip menu = new MenuStrip();
+		menu.Items.AddRange(new ToolStripItem[] { file, help });
+
+		Controls.Add(tabs);
+		Controls.Add(status);
+		Controls.Add(menu);
+		MainMenuStrip = menu;
+		ClientSize = new Size(900, 640);
+		Icon = ImageResources.GetAppIcon();
+		StartPosition = FormStartPosition.CenterScreen;
+		Text = "E-mail Extractor";
+	}
+
+	private ToolStripMenuItem NewItem(string text, EventHandler click)
+	{
+		return new ToolStripMenuItem(text, null, click);
+	}
+
+	private static Button NewButton(string text, EventHandler click)
+	{
+		Button button = new Button();
+		button.AutoSize = true;
+		button.Text = text;
+		if (click != null)
+			button.Click += click;
+		return button;
+	}
+
+	private static Label NewLabel()
+	{
+		Label label = new Label();
+		label.AutoSize = true;
+		label.Margin = new Padding(6, 9, 6, 0);
+		return label;
+	}
+
+	private static FlowLayoutPanel Row(params Control[] controls)
+	{
+		FlowLayoutPanel row = new FlowLayoutPanel();
+		row.AutoSize = true;
+		row.Dock = DockStyle.Fill;
+		row.Controls.AddRange(controls);
+		return row;
+	}
+
+	/// <summary>Rows: buttons, a grid, buttons, a grid.</summary>
+	private static TableLayoutPanel NewTable(int columns)
+	{
+		TableLayoutPanel table = new TableLayoutPanel();
+		table.Dock = DockStyle.Fill;
+		table.ColumnCount = columns;
+		for (int i = 0; i < columns; i++)
+			table.ColumnStyles.Add(new ColumnStyle(SizeType.Percent, 100f / columns));
+		table.RowCount = 4;
+		table.RowStyles.Add(new RowStyle(SizeType.AutoSize));
+		table.RowStyles.Add(new RowStyle(SizeType.Percent, 50f));
+		table.RowStyles.Add(new RowStyle(SizeType.AutoSize));
+		table.RowStyles.Add(new RowStyle(SizeType.Percent, 50f));
+		return table;
+	}
+
+	private static TabPage NewPage(string text, Control content)
+	{
+		TabPage page = new TabPage(text);
+		page.Controls.Add(content);
+		return page;
+	}
+
+	/// <summary>A read-only grid bound to source; columns are property and header pairs, an Active property shown as a check box.</summary>
+	private static DataGridView NewGrid(BindingSource source, params string[] columns)
+	{
+		DataGridView grid = new DataGridView();
+		grid.AutoGenerateColumns = false;
+		grid.AllowUserToAddRows = false;
+		grid.AllowUserToDeleteRows = false;
+		grid.ReadOnly = true;
+		grid.MultiSelect = false;
+		grid.RowHeadersVisible = false;
+		grid.SelectionMode = DataGridViewSelectionMode.FullRowSelect;
+		grid.AutoSizeColumnsMode = DataGridViewAutoSizeColumnsMode.Fill;
+		grid.Dock = DockStyle.Fill;
+		for (int i = 0; i < columns.Length; i += 2)
+		{
+			DataGridViewColumn column = columns[i] == "Active" ? (DataGridViewColumn)new DataGridViewCheckBoxColumn() : new DataGridViewTextBoxColumn();
+			column.DataPropertyName = columns[i];
+			column.HeaderText = columns[i + 1];
+			if (columns[i] == "Active")
+				column.AutoSizeMode = DataGridViewAutoSizeColumnMode.ColumnHeader;
+			grid.Columns.Add(column);
+		}
+		grid.DataSource = source;
+		return grid;
+	}
+}
