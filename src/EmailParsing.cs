@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using System.Net;
 using System.Text.RegularExpressions;
 
 public sealed class EmailParsing
@@ -85,6 +86,24 @@ public sealed class EmailParsing
 	}
 
 
+
+	public static MatchCollection Matches(string str)
+	{
+		return EmailParsing.EmailRegex.Matches(str);
+	}
+
+	public static string UrlEncode(string str)
+	{
+		return Uri.EscapeDataString(str);
+	}
+
+	public static string DownloadString(string url)
+	{
+		using (WebClient client = new WebClient())
+		{
+			return client.DownloadString(url);
+		}
+	}
 
 	public static bool IsValidEmail(String strInput)
 	{
