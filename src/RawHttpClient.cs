@@ -32,7 +32,7 @@ public sealed class RawHttpClient
 		this.RequestUri = eParsedUrl.Uri;
 
 		eParsedUrl.Buffer =
-			eParsedUrl.Method + " " + RequestUri.PathAndQuery + " HTTP/1.1\r\nHost: " + eParsedUrl.Host;
+			eParsedUrl.Method + " " + RequestUri.PathAndQuery + " HTTP/1.1\r\nHost: " + eParsedUrl.Host + "\r\n\r\n";
 
 		this.Connection.Send(Encoding.ASCII.GetBytes(eParsedUrl.Buffer));
 	}
@@ -110,5 +110,19 @@ public sealed class RawHttpClient
 	public void Disconnect()
 	{
 		this.Connection.Close();
+	}
+}
+
+public sealed class RequestInfo
+{
+	public Uri Uri;
+	public String Method = "GET";
+	public String Host;
+	public String Buffer;
+
+	public RequestInfo(Uri uri)
+	{
+		Uri = uri;
+		Host = uri.Authority;
 	}
 }
