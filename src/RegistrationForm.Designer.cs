@@ -86,8 +86,8 @@ public sealed class RegistrationForm : Form
 			try
 			{
 				string machineId = ActivationChecker.GetMachineId();
-				string url = string.Format(CounterService.ActivationUrlFormat, EmailMatcher.UrlEncode(userId), key, machineId);
-				string response = EmailMatcher.DownloadString(url);
+				string url = string.Format(CounterService.ActivationUrlFormat, EmailParsing.UrlEncode(userId), key, machineId);
+				string response = EmailParsing.DownloadString(url);
 
 				if (response.Contains("SUCCESS"))
 				{
