@@ -62,7 +62,7 @@ public sealed class RawHttpClient
 
 		Regex pattern = new Regex("(.+?: .+?\r\n|.+?\r\n)");
 
-		MatchCollection mc = pattern.Matches(RawResponse.TrimEnd('\r', '\n'));
+		MatchCollection mc = pattern.Matches(RawResponse);
 
 		for (int i = 0x01; i < mc.Count; i++)
 		{
