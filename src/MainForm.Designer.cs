@@ -83,6 +83,7 @@ public sealed partial class MainForm
 		accountBindings.DataSource = accounts;
 		RefreshNntpServers();
 		resetSearch();
+		Load += delegate { RefreshApp(); };
 		// Ticks and removals that don't save at once are kept when the window closes.
 		FormClosed += delegate { AppConfig.Save(); };
 	}
