@@ -1,0 +1,117 @@
+using System.ComponentModel;
+using System.Linq;
+using System.Windows.Forms;
+using Xunit;
+
+/// <summary>Against the local INN that tests/run.sh starts: test.alpha holds alice and bob, test.beta bob again.</summary>
+public sealed class UsenetTests : UiTest
+{
+	private static NntpServerInfo AddServer(string host, int port, params string[] groups)
+	{
+		NntpServerInfo server = new NntpServerInfo(host, port);
+		server.active = true;
+		foreach (string name in groups)
+		{
+			GroupEntry group = new GroupEntry(name);
+			group.active = true;
+			server.Groups.Add(group);
+		}
+		AppConfig.AppContext.NNTPServers.Add(server);
+		return server;
+	}
+
+	private void Search()
+	{
+		Click("nntpCheckButton");
+		Pump(() => Get<Button>("nntpCheckButton").Text == "&Search");
+	}
+
+	private static string[] Found()
+	{
+		return ResultStore.NntpEmails().Select(entry => entry.Number + " " + entry.Email + " " + entry.Account).ToArray();
+	}
+
+	[Fact]
+	public void RetrieveGroupsListsTheServersGroups()
+	{
+		AddServer("localhost", 119);
+		Open();
+		Click("resultsRefreshButton");
+		string[] groups = ResultStore.Groups().Select(row => row.NewsGroup).ToArray();
+		Assert.Contains("test.alpha", groups);
+		Assert.Contains("test.beta", groups);
+		Assert.Equal(groups.Length.ToString(), Get<Label>("groupCountLabel").Text);
+	}
+
+	[Fact]
+	public void SearchCollectsEachSenderOnceWithItsSource()
+	{
+		AddServer("localhost", 119, "test.alpha", "test.beta");
+		Open();
+		Search();
+		Assert.Equal(new[] { "1 alice@example.org localhost#test.alpha", "2 bob@sample.net localhost#test.alpha" }, Found());
+		Assert.Equal("Ensure searching completed.", Boxes.Single());
+	}
+
+	[Fact]
+	public void DomainsExcludedInTheSettingsAreSkipped()
+	{
+		AddServer("localhost", 119, "test.alpha");
+		Open();
+		OnDialog = dialog =>
+		{
+			Find<TextBox>(dialog).Text = "sample.net";
+			((Button)dialog.AcceptButton).PerformClick();
+		};
+		Click(Menu("&Settings..."));
+		Assert.Equal("sample.net", AppConfig.Load().ExcludedDomains.Single());
+		Search();
+		Assert.Equal(new[] { "1 alice@example.org localhost#test.alpha" }, Found());
+	}
+
+	[Fact]
+	public void StopEndsTheRunAndResetEmptiesTheList()
+	{
+		AddServer("localhost", 119, "test.alpha", "test.beta");
+		Open();
+		ListChangedEventHandler stop = (sender, e) =>
+		{
+			if (e.ListChangedType == ListChangedType.ItemAdded)
+				Click("nntpCheckButton");
+		};
+		ResultStore.NntpEmails().ListChanged += stop;
+		try
+		{
+			Search();
+		}
+		finally
+		{
+			ResultStore.NntpEmails().ListChanged -= stop;
+		}
+		Assert.Equal(new[] { "1 alice@example.org localhost#test.alpha" }, Found());
+		Assert.Equal("Server Test Stopped.", Boxes.Single());
+		Click("nntpClearButton");
+		Assert.Empty(ResultStore.NntpEmails());
+	}
+
+	[Fact]
+	public void SearchWithoutACheckedGroupIsRefused()
+	{
+		AddServer("localhost", 119).Groups.Add(new GroupEntry("test.alpha"));
+		AddServer("localhost", 119, "test.alpha").active = false;
+		Open();
+		Click("nntpCheckButton");
+		Assert.Equal(ResourceStrings.Get(-1138358388), Boxes.Single());
+		Assert.Equal("&Search", Get<Button>("nntpCheckButton").Text);
+	}
+
+	[Fact]
+	public void AServerThatRefusesTheConnectionIsSkipped()
+	{
+		AddServer("localhost", 1, "test.alpha");
+		AddServer("localhost", 119, "test.beta");
+		Open();
+		Search();
+		Assert.Equal(new[] { "1 bob@sample.net localhost#test.beta" }, Found());
+	}
+}
