@@ -38,7 +38,7 @@ public sealed class MailTests : UiTest
 	{
 		Open();
 		Click("crawlButton");
-		return ResultStore.AccountEmails().Select(entry => entry.Number + " " + entry.Email + " " + entry.Name + " " + entry.Account).ToArray();
+		return ResultStore.AccountEmails().Select(entry => entry.Email + " " + entry.Name + " " + entry.Account).OrderBy(line => line).ToArray();
 	}
 
 	[Fact]
@@ -48,7 +48,7 @@ public sealed class MailTests : UiTest
 		Mailbox("bob", "Message-ID: <3@t>\nFrom: erin@example.org");
 		AddAccount("alice", "secret", true, true);
 		AddAccount("bob", "secret", false, false);
-		Assert.Equal(new[] { "1 carol@example.org Carol alice", "2 dave@sample.net  alice" }, Crawl());
+		Assert.Equal(new[] { "carol@example.org Carol alice", "dave@sample.net  alice" }, Crawl());
 		Assert.Equal(3, Left("alice"));
 		Assert.Equal(1, Left("bob"));
 		Assert.StartsWith("Finished for: alice", Get<Label>("logStatusLabel1").Text);

@@ -1,3 +1,5 @@
+using System.Collections;
+using System.Linq;
 using System.Windows.Forms;
 using Xunit;
 
@@ -6,22 +8,25 @@ public sealed class MainWindowTests : UiTest
 	[Fact]
 	public void ProgramMainOpensTheWindowWithItsGridsBoundToResultStore()
 	{
-		bool seen = false;
+		IList servers = null, groups = null;
+		int tabs = 0;
 		Timer check = new Timer();
 		check.Tick += delegate
 		{
-			if (Application.OpenForms.Count == 0 || !Application.OpenForms[0].Visible)
+			Form = Application.OpenForms.OfType<MainForm>().FirstOrDefault(form => form.Visible);
+			if (Form == null)
 				return;
 			check.Stop();
-			Form = (MainForm)Application.OpenForms[0];
-			Assert.Same(ResultStore.Servers(), ((BindingSource)Get<DataGridView>("EmailGrid").DataSource).List);
-			Assert.Same(ResultStore.Groups(), ((BindingSource)Get<DataGridView>("GroupGrid").DataSource).List);
-			Assert.Equal(3, Find<TabControl>(Form).TabCount);
-			seen = true;
+			servers = ((BindingSource)Get<DataGridView>("EmailGrid").DataSource).List;
+			groups = ((BindingSource)Get<DataGridView>("GroupGrid").DataSource).List;
+			tabs = Find<TabControl>(Form).TabCount;
 			Form.Close();
 		};
 		check.Start();
 		Program.Main();
-		Assert.True(seen);
+		check.Dispose();
+		Assert.Same(ResultStore.Servers(), servers);
+		Assert.Same(ResultStore.Groups(), groups);
+		Assert.Equal(3, tabs);
 	}
 }

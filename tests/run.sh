@@ -52,4 +52,7 @@ chown -R nobody:nogroup "$dir/mail"
 pgrep -x dovecot >/dev/null || dovecot -c "$dir/dovecot.conf" </dev/null >/dev/null 2>&1
 
 cd "$(dirname "$0")/.."
-MONO_IOMAP=all xvfb-run -a dotnet test tests
+MONO_IOMAP=all xvfb-run -a dotnet test tests --blame-hang-timeout 120s 2>&1 | tee "$dir/test.log"
+status=${PIPESTATUS[0]}
+sed -n 's/.*Failed: *\([0-9]*\), Passed: *\([0-9]*\),.*/\2 passed, \1 failed/p' "$dir/test.log" | tail -1
+exit "$status"
