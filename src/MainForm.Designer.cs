@@ -84,8 +84,14 @@ public sealed partial class MainForm
 		RefreshNntpServers();
 		resetSearch();
 		Load += delegate { RefreshApp(); };
-		// Ticks and removals that don't save at once are kept when the window closes.
-		FormClosed += delegate { AppConfig.Save(); };
+		// Ticks and removals that don't save at once are kept when the window closes. The group rows
+		// stop following the server selection then: under Mono, the message pump in
+		// UpdateAfterNewEntry would take the closing window's request to quit.
+		FormClosed += delegate
+		{
+			AppConfig.Save();
+			EmailGrid.SelectionChanged -= newsGroupManger_SelectionChanged;
+		};
 	}
 
 	private void InitializeComponent()
@@ -281,7 +287,10 @@ public sealed partial class MainForm
 			column.DataPropertyName = columns[i];
 			column.HeaderText = columns[i + 1];
 			if (columns[i] == "Active")
-				column.AutoSizeMode = DataGridViewAutoSizeColumnMode.ColumnHeader;
+			{
+				column.AutoSizeMode = DataGridViewAutoSizeColumnMode.None;
+				column.Width = 30;
+			}
 			grid.Columns.Add(column);
 		}
 		grid.DataSource = source;

@@ -8,6 +8,7 @@ public sealed class MainWindowTests : UiTest
 	[Fact]
 	public void ProgramMainOpensTheWindowWithItsGridsBoundToResultStore()
 	{
+		AppConfig.AppContext.NNTPServers.Add(new NntpServerInfo("localhost", 119));
 		IList servers = null, groups = null;
 		int tabs = 0;
 		Timer check = new Timer();
