@@ -213,7 +213,7 @@ public sealed partial class MainForm
 		Text = "E-mail Extractor";
 	}
 
-	private ToolStripMenuItem NewItem(string text, EventHandler click)
+	private static ToolStripMenuItem NewItem(string text, EventHandler click)
 	{
 		return new ToolStripMenuItem(text, null, click);
 	}
