@@ -14,9 +14,12 @@ public sealed class MainWindowTests : UiTest
 		Timer check = new Timer();
 		check.Tick += delegate
 		{
-			Form = Application.OpenForms.OfType<MainForm>().FirstOrDefault(form => form.Visible);
+			// The window is closed a tick after it shows: a close while it is still opening is lost under Mono.
 			if (Form == null)
+			{
+				Form = Application.OpenForms.OfType<MainForm>().FirstOrDefault(form => form.Visible);
 				return;
+			}
 			check.Stop();
 			servers = ((BindingSource)Get<DataGridView>("EmailGrid").DataSource).List;
 			groups = ((BindingSource)Get<DataGridView>("GroupGrid").DataSource).List;
