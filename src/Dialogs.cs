@@ -131,6 +131,7 @@ public sealed class SettingsDialog : EditDialog
 		AddLabel("Excluded domains, one a line:");
 		domains = AddTextBox(string.Join(Environment.NewLine, AppConfig.AppContext.ExcludedDomains.ToArray()));
 		domains.Multiline = true;
+		domains.AcceptsReturn = true;
 		domains.Height = 120;
 		AcceptButton = AddButton("OK", DialogResult.OK);
 		((Button)AcceptButton).Click += delegate

@@ -1,3 +1,4 @@
+using System;
 using System.ComponentModel;
 using System.Linq;
 using System.Windows.Forms;
@@ -60,7 +61,9 @@ public sealed class UsenetTests : UiTest
 		Open();
 		OnDialog = dialog =>
 		{
-			Find<TextBox>(dialog).Text = "sample.net";
+			TextBox box = Find<TextBox>(dialog);
+			Message enter = Message.Create(box.Handle, 0x100, (IntPtr)Keys.Enter, IntPtr.Zero); // WM_KEYDOWN, as the message loop hands it on
+			box.Text = box.PreProcessMessage(ref enter) ? "Enter closed the dialog" : "sample.net";
 			((Button)dialog.AcceptButton).PerformClick();
 		};
 		Click(Menu("&Settings..."));
