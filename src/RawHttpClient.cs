@@ -95,15 +95,14 @@ public sealed class RawHttpClient
 			}
 		}
 
-		this.ContentType = Headers["Server"];
+		this.ContentType = Headers["Content-Type"];
 
-		if (Headers["Status"] != null)
+		if (Headers["Content-Length"] != null)
 		{
-			this.ContentLength = Int32.Parse(Headers["Status"]);
+			this.ContentLength = Int32.Parse(Headers["Content-Length"]);
 		}
 
-		this.IsChunked = (Headers["ContentType"] != null && Headers["ContentType"].ToLower() == "text/html")
-			|| (Headers["Content-Type"] != null && Headers["Content-Type"].ToLower() == "text/html");
+		this.IsChunked = Headers["Transfer-Encoding"] != null && Headers["Transfer-Encoding"].ToLower() == "chunked";
 
 	}
 

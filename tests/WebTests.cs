@@ -35,6 +35,11 @@ public sealed class WebTests : UiTest
 			if (context.Request.Url.AbsolutePath == "/moved")
 				context.Response.Redirect("http://127.0.0.1:18080/there");
 			byte[] body = Encoding.UTF8.GetBytes(Reply ?? "ok");
+			if (context.Request.Url.AbsolutePath == "/length")
+			{
+				context.Response.ContentType = "text/html";
+				context.Response.ContentLength64 = body.Length;
+			}
 			context.Response.OutputStream.Write(body, 0, body.Length);
 			context.Response.Close();
 		}, null);
@@ -102,7 +107,7 @@ public sealed class WebTests : UiTest
 	[Fact]
 	public void RawHttpClientReadsTheResponseHeadAndFollowsARedirect()
 	{
-		foreach (string path in new[] { "/update.xml", "/moved" })
+		foreach (string path in new[] { "/update.xml", "/moved", "/length" })
 		{
 			RawHttpClient client = new RawHttpClient();
 			RequestInfo request = new RequestInfo(new Uri("http://127.0.0.1:18080" + path));
@@ -113,6 +118,7 @@ public sealed class WebTests : UiTest
 			client.Disconnect();
 			Assert.Equal(path == "/moved" ? "http://127.0.0.1:18080/there" : request.Uri.ToString(), client.RequestUri.ToString());
 			Assert.StartsWith(path == "/moved" ? "HTTP/1.1 302" : "HTTP/1.1 200", client.RawResponse);
+			Assert.Equal(path == "/length" ? "text/html 2 False" : " 0 True", client.ContentType + " " + client.ContentLength + " " + client.IsChunked);
 		}
 	}
 }
