@@ -1404,7 +1404,7 @@ public sealed partial class MainForm : Form {
 								string urlDownload = nodeUrl.InnerText;
 								if (!IsNewerVersion(major,minor))
 								{
-									MessageBox.Show(this,errorMsg,"Question",MessageBoxButtons.OK,MessageBoxIcon.Asterisk);
+									MessageBox.Show(this,"You are using the latest version.","Question",MessageBoxButtons.OK,MessageBoxIcon.Asterisk);
 								}
 								else
 								{

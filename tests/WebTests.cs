@@ -8,6 +8,7 @@ using Xunit;
 public sealed class WebTests : UiTest
 {
 	private const string ErrorMessage = "Sorry. We are unable to check it due to Internet connection issues right now. Please try again later.";
+	private const string Latest = "You are using the latest version.";
 	private readonly HttpListener listener = new HttpListener();
 	private string Reply;
 
@@ -80,7 +81,7 @@ public sealed class WebTests : UiTest
 		}
 		listener.Stop();
 		Click(Menu("Check for &updates"));
-		Assert.Equal(new[] { ErrorMessage, ErrorMessage, ErrorMessage, ErrorMessage, ErrorMessage }, Boxes);
+		Assert.Equal(new[] { Latest, Latest, ErrorMessage, ErrorMessage, ErrorMessage }, Boxes);
 	}
 
 	[Fact]
