@@ -834,8 +834,9 @@ public sealed partial class MainForm : Form {
 					new ParsedArgsEventHandler(OnGroupReceived));
 
 				try {
-					// Only the displayed group rows are cleared. server.Groups keeps its entries,
-					// so the received groups are appended to them.
+					// The confirmed warning drops the server's old groups, so the received ones
+					// replace them.
+					server.Groups.Clear();
 					ResultStore.Groups().Clear();
 
 					searchOptions.initialize(
@@ -849,6 +850,7 @@ public sealed partial class MainForm : Form {
 				try {
 					// list drives the callbacks: each group name returned raises OnGroupReceived.
 					searchOptions.list();
+					searchOptions.bye();
 				} catch {
 				}
 			} finally {
@@ -885,8 +887,7 @@ public sealed partial class MainForm : Form {
 				entry2.Active = newsGroup.active;
 				entry2.NewsGroup = newsGroup.NewsGroup;
 				ResultStore.Groups().Add(entry2);
-				// The count comes from server.Groups, so it includes any groups the server held
-				// before the fetch.
+				// The count comes from server.Groups.
 				groupCountLabel.Text = server.Groups.Count.ToString();
 			} else {
 				searchOptions.removeParsedArgsEventHandlers(

@@ -1,6 +1,7 @@
 using System;
 using System.ComponentModel;
 using System.Linq;
+using System.Net.NetworkInformation;
 using System.Windows.Forms;
 using Xunit;
 
@@ -33,15 +34,18 @@ public sealed class UsenetTests : UiTest
 	}
 
 	[Fact]
-	public void RetrieveGroupsListsTheServersGroups()
+	public void RetrieveGroupsReplacesTheServersGroupsAndClosesTheSession()
 	{
-		AddServer("localhost", 119);
+		NntpServerInfo server = AddServer("localhost", 119, "test.alpha");
 		Open();
 		Click("resultsRefreshButton");
+		Assert.StartsWith("Group(s) are exist", Boxes.Single());
 		string[] groups = ResultStore.Groups().Select(row => row.NewsGroup).ToArray();
 		Assert.Contains("test.alpha", groups);
 		Assert.Contains("test.beta", groups);
+		Assert.Equal(groups, server.Groups.Select(group => group.NewsGroup));
 		Assert.Equal(groups.Length.ToString(), Get<Label>("groupCountLabel").Text);
+		Pump(() => !IPGlobalProperties.GetIPGlobalProperties().GetActiveTcpConnections().Any(connection => connection.RemoteEndPoint.Port == 119 && connection.State == TcpState.Established));
 	}
 
 	[Fact]
