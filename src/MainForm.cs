@@ -282,8 +282,8 @@ public sealed partial class MainForm : Form {
 					if (server.active && server.Groups.Count > 0) {
 						// The empty catch blocks skip any server whose session throws, including
 						// during connect, and the loop moves on to the next server.
+						lib = new ScanSession();
 						try {
-							lib = new ScanSession();
 							lib.addEachNnthdrReceivedHandler(
 								new ProgressHandler(OnArticleHeaderReceived));
 
@@ -291,7 +291,7 @@ public sealed partial class MainForm : Form {
 								server.NewsServer,
 								server.Port);
 
-							// When connect returns false, no groups are read and bye is not sent.
+							// When connect returns false, no groups are read.
 							if (lib.connect()) {
 								foreach (GroupEntry group in server.Groups) {
 									if (isRunning) {
@@ -307,9 +307,11 @@ public sealed partial class MainForm : Form {
 										Application.DoEvents();
 									}
 								}
-								lib.bye();
 							}
 						} catch {
+						} finally {
+							// Closes a failed server's session too; the outer catch takes what it throws.
+							lib.bye();
 						}
 					}
 				} catch {
