@@ -284,7 +284,7 @@ public sealed class AccountScanner
 				string messageText;
 				MailSession.FetchStatus returndata = server.Retrieve(m.Index, out messageText, true);
 
-				if (returndata != MailSession.FetchStatus.OK)
+				if (returndata != MailSession.FetchStatus.OK && returndata != MailSession.FetchStatus.OK_MAILBOX_LOCKED)
 				{
 					break;
 				}
