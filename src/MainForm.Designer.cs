@@ -11,45 +11,45 @@ using System.Windows.Forms;
 public sealed partial class MainForm
 {
 	private IContainer components;
-	private bool isRunning;
-	private Hashtable urlTable = new Hashtable();
+	private bool stopRequested;
+	private Hashtable emailTable = new Hashtable();
 	private Hashtable failedUrlTable = new Hashtable();
-	private ScanSession searchOptions;
-	private int pageDepthLimit;
+	private ScanSession groupSession;
+	private int groupLimit;
 
-	private BindingSource menuBindingSource;
-	private BindingSource emailBindingSource;
+	private BindingSource serverBindingSource;
+	private BindingSource groupBindingSource;
 	private BindingSource accountBindings;
-	private DataGridView EmailGrid;
+	private DataGridView ServerGrid;
 	private DataGridView GroupGrid;
 	private DataGridView accountGrid;
 	private DataGridView nntpEmailGrid;
 	private DataGridView accountEmailGrid;
 	private ContextMenuStrip nntpContextMenu;
 	private ToolStripMenuItem checkNntpMenuItem;
-	private ToolStripMenuItem removeNntpMenuItem;
-	private ContextMenuStrip emailContextMenu;
-	private ToolStripMenuItem copyEmailMenuItem;
-	private ToolStripMenuItem deleteEmailMenuItem;
-	private Button gridRefreshButton;
-	private Button gridLoadButton;
-	private Button gridSaveButton;
-	private Button gridExportButton;
-	private Button gridClearButton;
-	private Button resultsStartButton;
-	private Button resultsRefreshButton;
-	private Button resultsSaveButton;
-	private Button resultsClearButton;
-	private Button resultsStopButton;
-	private Button nntpCheckButton;
-	private Button nntpStopButton;
-	private Button nntpClearButton;
+	private ToolStripMenuItem uncheckNntpMenuItem;
+	private ContextMenuStrip groupContextMenu;
+	private ToolStripMenuItem checkGroupMenuItem;
+	private ToolStripMenuItem uncheckGroupMenuItem;
+	private Button addServerButton;
+	private Button loadServersButton;
+	private Button selectAllServersButton;
+	private Button deselectAllServersButton;
+	private Button deleteServersButton;
+	private Button addGroupButton;
+	private Button retrieveGroupsButton;
+	private Button selectAllGroupsButton;
+	private Button deselectAllGroupsButton;
+	private Button deleteGroupsButton;
+	private Button searchButton;
+	private Button saveEmailsButton;
+	private Button resetButton;
 	private Button importButton;
 	private Button crawlButton;
 	private Button filterSaveButton;
 	private Button filterExportButton;
 	private NumericUpDown optionsThreadCount;
-	private Label entryCountLabel;
+	private Label serverCountLabel;
 	private Label groupCountLabel;
 	private Label nntpStatusLabel1;
 	private Label nntpStatusLabel4;
@@ -69,8 +69,8 @@ public sealed partial class MainForm
 	public MainForm()
 	{
 		InitializeComponent();
-		menuBindingSource.DataSource = ResultStore.Servers();
-		emailBindingSource.DataSource = ResultStore.Groups();
+		serverBindingSource.DataSource = ResultStore.Servers();
+		groupBindingSource.DataSource = ResultStore.Groups();
 		GroupList<AccountEntry> accounts = new GroupList<AccountEntry>();
 		foreach (Account account in AppConfig.AppContext.mAccounts)
 		{
@@ -90,30 +90,30 @@ public sealed partial class MainForm
 		FormClosed += delegate
 		{
 			AppConfig.Save();
-			EmailGrid.SelectionChanged -= newsGroupManger_SelectionChanged;
+			ServerGrid.SelectionChanged -= newsGroupManger_SelectionChanged;
 		};
 	}
 
 	private void InitializeComponent()
 	{
 		components = new Container();
-		menuBindingSource = new BindingSource(components);
-		emailBindingSource = new BindingSource(components);
+		serverBindingSource = new BindingSource(components);
+		groupBindingSource = new BindingSource(components);
 		accountBindings = new BindingSource(components);
 
 		checkNntpMenuItem = NewItem("Enable", EnableSelectedServer);
-		removeNntpMenuItem = NewItem("Disable", DisableSelectedServer);
+		uncheckNntpMenuItem = NewItem("Disable", DisableSelectedServer);
 		nntpContextMenu = new ContextMenuStrip(components);
-		nntpContextMenu.Items.AddRange(new ToolStripItem[] { checkNntpMenuItem, removeNntpMenuItem, NewItem("Remove", RemoveSelectedServer) });
-		copyEmailMenuItem = NewItem("Enable", enableNewsGroupButton_Click);
-		deleteEmailMenuItem = NewItem("Disable", disableNewsGroupButton_Click);
-		emailContextMenu = new ContextMenuStrip(components);
-		emailContextMenu.Items.AddRange(new ToolStripItem[] { copyEmailMenuItem, deleteEmailMenuItem, NewItem("Remove", DeleteSelectedGroup) });
+		nntpContextMenu.Items.AddRange(new ToolStripItem[] { checkNntpMenuItem, uncheckNntpMenuItem, NewItem("Remove", RemoveSelectedServer) });
+		checkGroupMenuItem = NewItem("Enable", enableNewsGroupButton_Click);
+		uncheckGroupMenuItem = NewItem("Disable", disableNewsGroupButton_Click);
+		groupContextMenu = new ContextMenuStrip(components);
+		groupContextMenu.Items.AddRange(new ToolStripItem[] { checkGroupMenuItem, uncheckGroupMenuItem, NewItem("Remove", DeleteSelectedGroup) });
 
-		EmailGrid = NewGrid(menuBindingSource, "Active", "", "NewsServer", "Server", "Port", "Port");
-		EmailGrid.MouseDown += HandleServerGridMouseDown;
-		EmailGrid.SelectionChanged += newsGroupManger_SelectionChanged;
-		GroupGrid = NewGrid(emailBindingSource, "Active", "", "NewsGroup", "Group");
+		ServerGrid = NewGrid(serverBindingSource, "Active", "", "NewsServer", "Server", "Port", "Port");
+		ServerGrid.MouseDown += HandleServerGridMouseDown;
+		ServerGrid.SelectionChanged += newsGroupManger_SelectionChanged;
+		GroupGrid = NewGrid(groupBindingSource, "Active", "", "NewsGroup", "Group");
 		GroupGrid.MouseDown += HandleGroupGridMouseDown;
 		accountGrid = NewGrid(accountBindings, "Active", "", "ServerName", "Server", "UserName", "User");
 		accountGrid.MouseDown += HandleAccountGridMouseDown;
@@ -121,27 +121,27 @@ public sealed partial class MainForm
 		nntpEmailGrid = NewGrid(new BindingSource(ResultStore.NntpEmails(), null), "Number", "#", "Email", "E-mail", "Account", "Source");
 		accountEmailGrid = NewGrid(new BindingSource(ResultStore.AccountEmails(), null), "Number", "#", "Email", "E-mail", "Name", "Name", "Account", "Account");
 
-		gridRefreshButton = NewButton("Add server", OnAddServer);
-		gridLoadButton = NewButton("Load servers", OnLoadServers);
-		gridSaveButton = NewButton("Select all", OnSelectAllServers);
-		gridExportButton = NewButton("Deselect all", OnDeselectAllServers);
-		gridClearButton = NewButton("Delete checked", OnDeleteActiveServers);
-		resultsStartButton = NewButton("Add group", OnAddGroup);
-		resultsRefreshButton = NewButton("Retrieve groups", OnRetrieveGroups);
-		resultsSaveButton = NewButton("Select all", OnSelectAllGroups);
-		resultsClearButton = NewButton("Deselect all", OnDeselectAllGroups);
-		resultsStopButton = NewButton("Delete checked", OnDeleteActiveGroups);
-		nntpCheckButton = NewButton("&Search", OnSearchButtonClick);
-		nntpCheckButton.Image = ImageResources.GetSearchImage();
-		nntpCheckButton.TextImageRelation = TextImageRelation.ImageBeforeText;
-		nntpStopButton = NewButton("Save addresses", OnSaveEmails);
-		nntpClearButton = NewButton("Reset", OnResetSearch);
+		addServerButton = NewButton("Add server", OnAddServer);
+		loadServersButton = NewButton("Load servers", OnLoadServers);
+		selectAllServersButton = NewButton("Select all", OnSelectAllServers);
+		deselectAllServersButton = NewButton("Deselect all", OnDeselectAllServers);
+		deleteServersButton = NewButton("Delete checked", OnDeleteActiveServers);
+		addGroupButton = NewButton("Add group", OnAddGroup);
+		retrieveGroupsButton = NewButton("Retrieve groups", OnRetrieveGroups);
+		selectAllGroupsButton = NewButton("Select all", OnSelectAllGroups);
+		deselectAllGroupsButton = NewButton("Deselect all", OnDeselectAllGroups);
+		deleteGroupsButton = NewButton("Delete checked", OnDeleteActiveGroups);
+		searchButton = NewButton("&Search", OnSearchButtonClick);
+		searchButton.Image = ImageResources.GetSearchImage();
+		searchButton.TextImageRelation = TextImageRelation.ImageBeforeText;
+		saveEmailsButton = NewButton("Save addresses", OnSaveEmails);
+		resetButton = NewButton("Reset", OnResetSearch);
 		importButton = NewButton("Import", null);
 		crawlButton = NewButton("Crawl", OnCrawlAccounts);
 		filterSaveButton = NewButton("Save", null);
 		filterExportButton = NewButton("Export", null);
 
-		entryCountLabel = NewLabel();
+		serverCountLabel = NewLabel();
 		groupCountLabel = NewLabel();
 		nntpStatusLabel1 = NewLabel();
 		nntpStatusLabel4 = NewLabel();
@@ -155,11 +155,11 @@ public sealed partial class MainForm
 		logStatusLabel10 = NewLabel();
 
 		TableLayoutPanel usenet = NewTable(2);
-		usenet.Controls.Add(Row(gridRefreshButton, gridLoadButton, gridSaveButton, gridExportButton, gridClearButton, entryCountLabel), 0, 0);
-		usenet.Controls.Add(Row(resultsStartButton, resultsRefreshButton, resultsSaveButton, resultsClearButton, resultsStopButton, groupCountLabel), 1, 0);
-		usenet.Controls.Add(EmailGrid, 0, 1);
+		usenet.Controls.Add(Row(addServerButton, loadServersButton, selectAllServersButton, deselectAllServersButton, deleteServersButton, serverCountLabel), 0, 0);
+		usenet.Controls.Add(Row(addGroupButton, retrieveGroupsButton, selectAllGroupsButton, deselectAllGroupsButton, deleteGroupsButton, groupCountLabel), 1, 0);
+		usenet.Controls.Add(ServerGrid, 0, 1);
 		usenet.Controls.Add(GroupGrid, 1, 1);
-		usenet.Controls.Add(Row(nntpCheckButton, nntpStopButton, nntpClearButton, nntpStatusLabel1, nntpStatusLabel4, nntpStatusLabel6, logStatusLabel8), 0, 2);
+		usenet.Controls.Add(Row(searchButton, saveEmailsButton, resetButton, nntpStatusLabel1, nntpStatusLabel4, nntpStatusLabel6, logStatusLabel8), 0, 2);
 		usenet.Controls.Add(nntpEmailGrid, 0, 3);
 		usenet.SetColumnSpan(usenet.GetControlFromPosition(0, 2), 2);
 		usenet.SetColumnSpan(nntpEmailGrid, 2);

@@ -3,8 +3,8 @@
  * every active server and its active groups through a ScanSession. Each header callback takes the
  * first address from the From field, drops excluded domains and duplicates, and appends new ones
  * with a server#group source. Grid rows wrap NntpServerInfo and GroupEntry objects in their Tag,
- * so a toggle must update both the row and the tagged object. The shared isRunning flag is the
- * stop request and urlTable holds the addresses already seen, so resetSearch must clear both
+ * so a toggle must update both the row and the tagged object. The shared stopRequested flag is the
+ * stop request and emailTable holds the addresses already seen, so resetSearch must clear both
  * before each run.
  */
 #pragma warning disable 109
@@ -214,19 +214,19 @@ public sealed partial class MainForm : Form {
 
 	/// <summary>
 	/// The button caption selects the action. '&amp;Search' starts a run; any other caption, such
-	/// as the 'Stop' set below, only raises isRunning, which the search loop and header callback
+	/// as the 'Stop' set below, only raises stopRequested, which the search loop and header callback
 	/// read as a request to stop.
 	/// </summary>
 	private void OnSearchButtonClick(object sender, EventArgs e) {
 		Thread thread;
 
-		if (nntpCheckButton.Text == "&Search") {
+		if (searchButton.Text == "&Search") {
 			// Refuses to start unless at least one checked server has at least one checked group.
 			if (!AppConfig.AppContext.NNTPServers.IsAtLeastOneServerAndOneGroupChecked()) {
 				MessageBox.Show(this, ResourceStrings.Get(-1138358388), string.Empty, MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
 				return;
 			}
-			// Runs before the thread starts and lowers isRunning and empties urlTable. Without it,
+			// Runs before the thread starts and lowers stopRequested and empties emailTable. Without it,
 			// an earlier stop would end the new run at once and old addresses would be skipped as
 			// duplicates.
 			resetSearch();
@@ -245,12 +245,12 @@ public sealed partial class MainForm : Form {
 			thread.IsBackground = true;
 			thread.Start();
 
-			nntpCheckButton.Text = "Stop";
-			nntpCheckButton.Image = ImageResources.GetStopImage();
+			searchButton.Text = "Stop";
+			searchButton.Image = ImageResources.GetStopImage();
 			Application.DoEvents();
 			return;
 		}
-		isRunning = true;
+		stopRequested = true;
 	}
 
 	/// <summary>
@@ -273,9 +273,9 @@ public sealed partial class MainForm : Form {
 			foreach (NntpServerInfo server in AppConfig.AppContext.NNTPServers) {
 				Application.DoEvents();
 				try {
-					// isRunning is tested before each server and each group, so a stop takes
+					// stopRequested is tested before each server and each group, so a stop takes
 					// effect at the next boundary and the group being read finishes first.
-					if (isRunning) {
+					if (stopRequested) {
 						break;
 					}
 
@@ -294,7 +294,7 @@ public sealed partial class MainForm : Form {
 							// When connect returns false, no groups are read.
 							if (lib.connect()) {
 								foreach (GroupEntry group in server.Groups) {
-									if (isRunning) {
+									if (stopRequested) {
 										break;
 									}
 
@@ -329,9 +329,9 @@ public sealed partial class MainForm : Form {
 		SetGridButtonsEnabled(true);
 		SetResultsButtonsEnabled(true);
 
-		// If isRunning is still true here, the run ended because Stop was requested rather than
+		// If stopRequested is still true here, the run ended because Stop was requested rather than
 		// because every server was finished.
-		if (isRunning)
+		if (stopRequested)
 			msg = "Server Test Stopped.";
 		else
 			msg = "Ensure searching completed.";
@@ -341,8 +341,8 @@ public sealed partial class MainForm : Form {
 		SetNntpStatusText(msg);
 
 		// Restores the caption that OnSearchButtonClick tests, so the next click starts a new run.
-		nntpCheckButton.Text = "&Search";
-		nntpCheckButton.Image = ImageResources.GetSearchImage();
+		searchButton.Text = "&Search";
+		searchButton.Image = ImageResources.GetSearchImage();
 	}
 
 	private void SetGridButtonsEnabled(bool enabled) {
@@ -350,36 +350,36 @@ public sealed partial class MainForm : Form {
 			this.Invoke(new MethodInvoker(delegate { SetGridButtonsEnabled(enabled); }));
 			return;
 		}
-		gridRefreshButton.Enabled = enabled;
-		gridClearButton.Enabled = enabled;
-		gridSaveButton.Enabled = enabled;
-		gridExportButton.Enabled = enabled;
-		gridLoadButton.Enabled = enabled;
+		addServerButton.Enabled = enabled;
+		deleteServersButton.Enabled = enabled;
+		selectAllServersButton.Enabled = enabled;
+		deselectAllServersButton.Enabled = enabled;
+		loadServersButton.Enabled = enabled;
 	}
 	private void SetResultsButtonsEnabled(bool enabled) {
 		if (this.InvokeRequired) {
 			this.Invoke(new MethodInvoker(delegate { SetResultsButtonsEnabled(enabled); }));
 			return;
 		}
-		resultsStartButton.Enabled = enabled;
-		resultsStopButton.Enabled = enabled;
-		resultsSaveButton.Enabled = enabled;
-		resultsClearButton.Enabled = enabled;
-		resultsRefreshButton.Enabled = enabled;
+		addGroupButton.Enabled = enabled;
+		deleteGroupsButton.Enabled = enabled;
+		selectAllGroupsButton.Enabled = enabled;
+		deselectAllGroupsButton.Enabled = enabled;
+		retrieveGroupsButton.Enabled = enabled;
 	}
 	private void SetNntpClearEnabled(bool enabled) {
 		if (this.InvokeRequired) {
 			this.Invoke(new MethodInvoker(delegate { SetNntpClearEnabled(enabled); }));
 			return;
 		}
-		nntpClearButton.Enabled = enabled;
+		resetButton.Enabled = enabled;
 	}
 	private void SetNntpStopEnabled(bool enabled) {
 		if (this.InvokeRequired) {
 			this.Invoke(new MethodInvoker(delegate { SetNntpStopEnabled(enabled); }));
 			return;
 		}
-		nntpStopButton.Enabled = enabled;
+		saveEmailsButton.Enabled = enabled;
 	}
 
 	private void OnArticleHeaderReceived(object sender, EmailExtractor.ArticleHeader e) {
@@ -393,34 +393,34 @@ public sealed partial class MainForm : Form {
 		}
 		try {
 			// Headers that arrive after a stop request are ignored.
-			if (isRunning) {
+			if (stopRequested) {
 				return;
 			}
 
 			// The lock guards the check-then-add below so one address cannot be added twice. The
 			// finally block releases it, even on the early return for an excluded address.
-			Monitor.Enter(urlTable.SyncRoot);
+			Monitor.Enter(emailTable.SyncRoot);
 			try {
 				matches = EmailParsing.Matches(e.From);
 				if (matches.Count > 0) {
 					email = matches[0].Value.ToString().ToLower().Trim();
 					source = e.NewsServer + '#' + e.NewsGroup;
 
-					// Excluded addresses are never put in urlTable, so every later header carrying
+					// Excluded addresses are never put in emailTable, so every later header carrying
 					// one is checked again.
 					if (AppConfig.AppContext.ExcludedDomains.IsExcluded(email)) {
 						return;
 					}
 
-					if (!urlTable.ContainsKey(email)) {
-						urlTable.Add(email, string.Empty);
+					if (!emailTable.ContainsKey(email)) {
+						emailTable.Add(email, string.Empty);
 						// Because this code already runs on the UI thread, Invoke executes
 						// AddNntpEmail at once while the lock is still held.
 						this.Invoke(new MethodInvoker(delegate { AddNntpEmail(email, source); }));
 					}
 				}
 			} finally {
-				Monitor.Exit(urlTable.SyncRoot);
+				Monitor.Exit(emailTable.SyncRoot);
 			}
 		} catch {
 		}
@@ -459,9 +459,9 @@ public sealed partial class MainForm : Form {
 			this.Invoke(new MethodInvoker(resetSearch));
 			return;
 		}
-		urlTable.Clear();
+		emailTable.Clear();
 		failedUrlTable.Clear();
-		isRunning = false;
+		stopRequested = false;
 
 		ResultStore.NntpEmails().Clear();
 
@@ -574,7 +574,7 @@ public sealed partial class MainForm : Form {
 			server = (NntpServerInfo)entry.Tag;
 			server.active = check;
 		}
-		menuBindingSource.ResetBindings(true);
+		serverBindingSource.ResetBindings(true);
 		this.RefreshApp();
 	}
 
@@ -627,9 +627,9 @@ public sealed partial class MainForm : Form {
 	}
 
 	/// <summary>
-	/// Counts the checked cells in column 0 of EmailGrid and sets three buttons. No rows disables
-	/// all three; none checked enables only save; all checked enables export and clear but not
-	/// save; a mix enables all three. For example, 4 rows with 2 checked falls to the last case.
+	/// Counts the checked cells in column 0 of ServerGrid and sets three buttons. No rows disables
+	/// all three; none checked enables only select all; all checked enables deselect all and delete
+	/// but not select all; a mix enables all three. For example, 4 rows with 2 checked falls to the last case.
 	/// </summary>
 	private void UpdateButtonsState() {
 		int activeServers;
@@ -641,9 +641,9 @@ public sealed partial class MainForm : Form {
 			return;
 		}
 		activeServers = 0;
-		total_servers = EmailGrid.Rows.Count;
+		total_servers = ServerGrid.Rows.Count;
 		foreach (DataGridViewRow row in
-			this.EmailGrid.Rows) {
+			this.ServerGrid.Rows) {
 			checkBoxCell = (DataGridViewCheckBoxCell)row.Cells[0];
 			// The cell value's text is parsed, so it must read True or False.
 			if (bool.Parse(checkBoxCell.Value.ToString())) {
@@ -651,31 +651,31 @@ public sealed partial class MainForm : Form {
 			}
 		}
 		if (total_servers == 0) {
-			this.gridSaveButton.Enabled = false;
-			this.gridExportButton.Enabled = false;
-			this.gridClearButton.Enabled = false;
+			this.selectAllServersButton.Enabled = false;
+			this.deselectAllServersButton.Enabled = false;
+			this.deleteServersButton.Enabled = false;
 			return;
 		}
 		if (activeServers == 0) {
-			this.gridSaveButton.Enabled = true;
-			this.gridExportButton.Enabled = false;
-			this.gridClearButton.Enabled = false;
+			this.selectAllServersButton.Enabled = true;
+			this.deselectAllServersButton.Enabled = false;
+			this.deleteServersButton.Enabled = false;
 			return;
 		}
 		if (total_servers == activeServers) {
-			this.gridSaveButton.Enabled = false;
-			this.gridExportButton.Enabled = true;
-			this.gridClearButton.Enabled = true;
+			this.selectAllServersButton.Enabled = false;
+			this.deselectAllServersButton.Enabled = true;
+			this.deleteServersButton.Enabled = true;
 			return;
 		}
-		this.gridSaveButton.Enabled = true;
-		this.gridExportButton.Enabled = true;
-		this.gridClearButton.Enabled = true;
+		this.selectAllServersButton.Enabled = true;
+		this.deselectAllServersButton.Enabled = true;
+		this.deleteServersButton.Enabled = true;
 	}
 	/// <summary>
-	/// Applies the same rules as UpdateButtonsState to GroupGrid and the results save, clear and
-	/// stop buttons. For example, 5 rows with all 5 checked disables save and enables clear and
-	/// stop.
+	/// Applies the same rules as UpdateButtonsState to GroupGrid and its select all, deselect all
+	/// and delete buttons. For example, 5 rows with all 5 checked disables select all and enables
+	/// deselect all and delete.
 	/// </summary>
 	private void UpdateGroupButtonsState() {
 		int activeGroups;
@@ -696,37 +696,37 @@ public sealed partial class MainForm : Form {
 			}
 		}
 		if (total_groups == 0) {
-			this.resultsSaveButton.Enabled = false;
-			this.resultsClearButton.Enabled = false;
-			this.resultsStopButton.Enabled = false;
+			this.selectAllGroupsButton.Enabled = false;
+			this.deselectAllGroupsButton.Enabled = false;
+			this.deleteGroupsButton.Enabled = false;
 			return;
 		}
 		if (activeGroups == 0) {
-			this.resultsSaveButton.Enabled = true;
-			this.resultsClearButton.Enabled = false;
-			this.resultsStopButton.Enabled = false;
+			this.selectAllGroupsButton.Enabled = true;
+			this.deselectAllGroupsButton.Enabled = false;
+			this.deleteGroupsButton.Enabled = false;
 			return;
 		}
 		if (total_groups == activeGroups) {
-			this.resultsSaveButton.Enabled = false;
-			this.resultsClearButton.Enabled = true;
-			this.resultsStopButton.Enabled = true;
+			this.selectAllGroupsButton.Enabled = false;
+			this.deselectAllGroupsButton.Enabled = true;
+			this.deleteGroupsButton.Enabled = true;
 			return;
 		}
-		this.resultsSaveButton.Enabled = true;
-		this.resultsClearButton.Enabled = true;
-		this.resultsStopButton.Enabled = true;
+		this.selectAllGroupsButton.Enabled = true;
+		this.deselectAllGroupsButton.Enabled = true;
+		this.deleteGroupsButton.Enabled = true;
 	}
 
 	/// <summary>
-	/// Adds a group to the server selected in EmailGrid. The GroupEntry goes into the server's
+	/// Adds a group to the server selected in ServerGrid. The GroupEntry goes into the server's
 	/// Groups, a row entry tagged with it goes into the displayed group list, and then the
 	/// configuration is saved.
 	/// </summary>
 	private void OnAddGroup(object sender, EventArgs e) {
-		if (EmailGrid.SelectedRows.Count > 0) {
+		if (ServerGrid.SelectedRows.Count > 0) {
 			EmailExtractor.NntpEntry entry =
-				(EmailExtractor.NntpEntry)EmailGrid.SelectedRows[0].DataBoundItem;
+				(EmailExtractor.NntpEntry)ServerGrid.SelectedRows[0].DataBoundItem;
 			NntpServerInfo server = (NntpServerInfo)entry.Tag;
 
 			GroupEditDialog groupForm =
@@ -742,7 +742,7 @@ public sealed partial class MainForm : Form {
 				entry2.NewsGroup = newsGroup.NewsGroup;
 				ResultStore.Groups().Add(entry2);
 
-				emailBindingSource.ResetBindings(true);
+				groupBindingSource.ResetBindings(true);
 				AppConfig.Save();
 				RefreshApp();
 			}
@@ -763,9 +763,9 @@ public sealed partial class MainForm : Form {
 		}
 		this.Cursor = Cursors.WaitCursor;
 		try {
-			if (EmailGrid.SelectedRows.Count > 0) {
+			if (ServerGrid.SelectedRows.Count > 0) {
 				EmailExtractor.NntpEntry entry =
-					(EmailExtractor.NntpEntry)EmailGrid.SelectedRows[0].DataBoundItem;
+					(EmailExtractor.NntpEntry)ServerGrid.SelectedRows[0].DataBoundItem;
 				NntpServerInfo server = (NntpServerInfo)entry.Tag;
 
 				EmailExtractor.NewsGroups groups = new EmailExtractor.NewsGroups();
@@ -798,7 +798,7 @@ public sealed partial class MainForm : Form {
 			group = (GroupEntry)entry.Tag;
 			group.active = check;
 		}
-		emailBindingSource.ResetBindings(true);
+		groupBindingSource.ResetBindings(true);
 		this.RefreshApp();
 	}
 	private void OnDeselectAllGroups(object sender, EventArgs e) {
@@ -807,13 +807,13 @@ public sealed partial class MainForm : Form {
 
 	/// <summary>
 	/// Fetches the selected server's full group list. If the server already has groups, a Yes/No
-	/// warning appears and No cancels the fetch. The session is kept in searchOptions so that
+	/// warning appears and No cancels the fetch. The session is kept in groupSession so that
 	/// OnGroupReceived can detach itself from it.
 	/// </summary>
 	private void OnRetrieveGroups(object sender, EventArgs e) {
-		if (EmailGrid.SelectedRows.Count > 0) {
+		if (ServerGrid.SelectedRows.Count > 0) {
 			EmailExtractor.NntpEntry entry =
-				(EmailExtractor.NntpEntry)EmailGrid.SelectedRows[0].DataBoundItem;
+				(EmailExtractor.NntpEntry)ServerGrid.SelectedRows[0].DataBoundItem;
 			NntpServerInfo server = (NntpServerInfo)entry.Tag;
 
 			if (server.Groups.Count > 0) {
@@ -831,8 +831,8 @@ public sealed partial class MainForm : Form {
 
 			Cursor = Cursors.WaitCursor;
 			try {
-				searchOptions = new ScanSession();
-				searchOptions.addParsedArgsEventHandlers(
+				groupSession = new ScanSession();
+				groupSession.addParsedArgsEventHandlers(
 					new ParsedArgsEventHandler(OnGroupReceived));
 
 				try {
@@ -841,18 +841,18 @@ public sealed partial class MainForm : Form {
 					server.Groups.Clear();
 					ResultStore.Groups().Clear();
 
-					searchOptions.initialize(
+					groupSession.initialize(
 						server.NewsServer,
 						server.Port);
 				} catch {
 				}
 				// connect sits outside the inner try blocks, so an exception from it reaches the
 				// caller after finally has reset the cursor.
-				searchOptions.connect();
+				groupSession.connect();
 				try {
 					// list drives the callbacks: each group name returned raises OnGroupReceived.
-					searchOptions.list();
-					searchOptions.bye();
+					groupSession.list();
+					groupSession.bye();
 				} catch {
 				}
 			} finally {
@@ -869,16 +869,16 @@ public sealed partial class MainForm : Form {
 			this.Invoke(new MethodInvoker(delegate { OnGroupReceived(newsServer, newsGroupName); }));
 			return;
 		}
-		// pageDepthLimit counts down across callbacks, and only the call that brings it to exactly
+		// groupLimit counts down across callbacks, and only the call that brings it to exactly
 		// zero detaches the handler. That call still adds its own group below; for example,
 		// starting at 3, the third call reaches zero, detaches, and adds its group.
-		if (--pageDepthLimit == 0) {
-			searchOptions.removeParsedArgsEventHandlers(
+		if (--groupLimit == 0) {
+			groupSession.removeParsedArgsEventHandlers(
 				new ParsedArgsEventHandler(OnGroupReceived));
 		}
 
-		if (EmailGrid.SelectedRows.Count > 0) {
-			server = (NntpServerInfo)((EmailExtractor.NntpEntry)EmailGrid.SelectedRows[0].DataBoundItem).Tag;
+		if (ServerGrid.SelectedRows.Count > 0) {
+			server = (NntpServerInfo)((EmailExtractor.NntpEntry)ServerGrid.SelectedRows[0].DataBoundItem).Tag;
 			// Names are kept only while the selected server row matches the host that sent them.
 			// Once the selection moves to another server, the handler detaches instead.
 			if (newsServer == server.NewsServer) {
@@ -892,7 +892,7 @@ public sealed partial class MainForm : Form {
 				// The count comes from server.Groups.
 				groupCountLabel.Text = server.Groups.Count.ToString();
 			} else {
-				searchOptions.removeParsedArgsEventHandlers(
+				groupSession.removeParsedArgsEventHandlers(
 					new ParsedArgsEventHandler(OnGroupReceived));
 			}
 		}
@@ -901,7 +901,7 @@ public sealed partial class MainForm : Form {
 
 	/// <summary>
 	/// Rebuilds the displayed group rows from the selected server's Groups, tags each row with its
-	/// GroupEntry, and rebinds emailBindingSource to the new list. Without a selection the rows are
+	/// GroupEntry, and rebinds groupBindingSource to the new list. Without a selection the rows are
 	/// left as they were.
 	/// </summary>
 	private void UpdateAfterNewEntry() {
@@ -912,9 +912,9 @@ public sealed partial class MainForm : Form {
 			this.Invoke(new MethodInvoker(UpdateAfterNewEntry));
 			return;
 		}
-		if (EmailGrid.SelectedRows.Count > 0) {
+		if (ServerGrid.SelectedRows.Count > 0) {
 			EmailExtractor.NntpEntry entry =
-				(EmailExtractor.NntpEntry)EmailGrid.SelectedRows[0].DataBoundItem;
+				(EmailExtractor.NntpEntry)ServerGrid.SelectedRows[0].DataBoundItem;
 			server = (NntpServerInfo)entry.Tag;
 
 			groupCountLabel.Text = string.Empty;
@@ -932,7 +932,7 @@ public sealed partial class MainForm : Form {
 			}
 			ResultStore.SetGroups(list);
 
-			emailBindingSource.DataSource =
+			groupBindingSource.DataSource =
 				ResultStore.Groups();
 
 			groupCountLabel.Text =
@@ -959,7 +959,7 @@ public sealed partial class MainForm : Form {
 			GroupEntry group = (GroupEntry)entry.Tag;
 			group.active = true;
 			AppConfig.Save();
-			emailBindingSource.ResetCurrentItem();
+			groupBindingSource.ResetCurrentItem();
 			RefreshApp();
 		}
 	}
@@ -976,7 +976,7 @@ public sealed partial class MainForm : Form {
 			GroupEntry group = (GroupEntry)entry.Tag;
 			group.active = false;
 			AppConfig.Save();
-			emailBindingSource.ResetCurrentItem();
+			groupBindingSource.ResetCurrentItem();
 			RefreshApp();
 		}
 	}
@@ -1008,7 +1008,7 @@ public sealed partial class MainForm : Form {
 			entry.Port = server.Port;
 			ResultStore.Servers().Add(entry);
 		}
-		entryCountLabel.Text = ResultStore.Servers().Count.ToString();
+		serverCountLabel.Text = ResultStore.Servers().Count.ToString();
 		AppConfig.Save();
 	}
 
@@ -1047,7 +1047,7 @@ public sealed partial class MainForm : Form {
 	}
 
 	/*
-	 * Handles the main window's grid, menu and help events. The mouse-down handlers on EmailGrid,
+	 * Handles the main window's grid, menu and help events. The mouse-down handlers on ServerGrid,
 	 * GroupGrid and accountGrid select the clicked row. A left click on the column 0 check box writes
 	 * the inverse of its value to both the bound entry and the settings object behind it, then calls
 	 * AppConfig.Save, so each tick is stored at once. Right clicks enable context menu items from the
@@ -1056,18 +1056,18 @@ public sealed partial class MainForm : Form {
 	 * and compares its Version element with the running version through IsNewerVersion.
 	 */
 	/// <summary>
-	/// Needs a selected row in both grids. The EmailGrid row supplies the NntpServerInfo whose
+	/// Needs a selected row in both grids. The ServerGrid row supplies the NntpServerInfo whose
 	/// Groups loses the group named by its NewsGroup, and the GroupGrid row is the entry removed from
 	/// ResultStore's group list.
 	/// </summary>
 	private void DeleteSelectedGroup(object sender, EventArgs e)
 	{
-		if (GroupGrid.SelectedRows.Count > 0 && EmailGrid.SelectedRows.Count > 0)
+		if (GroupGrid.SelectedRows.Count > 0 && ServerGrid.SelectedRows.Count > 0)
 		{
 			if (DialogResult.No == MessageBox.Show(this,"Are you sure you want to remove the selected intem?","Question",MessageBoxButtons.YesNo,MessageBoxIcon.Asterisk))
 				return;
 
-			EmailExtractor.NntpEntry nntpEntry = (EmailExtractor.NntpEntry)this.EmailGrid.SelectedRows[0].DataBoundItem;
+			EmailExtractor.NntpEntry nntpEntry = (EmailExtractor.NntpEntry)this.ServerGrid.SelectedRows[0].DataBoundItem;
 			EmailExtractor.NntpEntry nntpEntryGroup = (EmailExtractor.NntpEntry)this.GroupGrid.SelectedRows[0].DataBoundItem;
 			GroupEntry groupEntry = (GroupEntry)nntpEntryGroup.Tag;
 			((NntpServerInfo)nntpEntry.Tag).Groups.Remove(groupEntry.NewsGroup);
@@ -1086,9 +1086,9 @@ public sealed partial class MainForm : Form {
 	/// </summary>
 	private void EnableSelectedServer(object sender, EventArgs e)
 	{
-		if (this.EmailGrid.SelectedRows.Count > 0)
+		if (this.ServerGrid.SelectedRows.Count > 0)
 		{
-			EmailExtractor.NntpEntry nntpEntry = (EmailExtractor.NntpEntry)this.EmailGrid.SelectedRows[0].DataBoundItem;
+			EmailExtractor.NntpEntry nntpEntry = (EmailExtractor.NntpEntry)this.ServerGrid.SelectedRows[0].DataBoundItem;
 			nntpEntry.Active = true;
 
 			NntpServerInfo serverInfo = (NntpServerInfo)(nntpEntry.Tag);
@@ -1096,7 +1096,7 @@ public sealed partial class MainForm : Form {
 
 			AppConfig.Save();
 
-			this.menuBindingSource.ResetCurrentItem();
+			this.serverBindingSource.ResetCurrentItem();
 			this.RefreshApp();
 		}
 	}
@@ -1106,9 +1106,9 @@ public sealed partial class MainForm : Form {
 	/// </summary>
 	private void DisableSelectedServer(object sender, EventArgs e)
 	{
-		if (this.EmailGrid.SelectedRows.Count > 0)
+		if (this.ServerGrid.SelectedRows.Count > 0)
 		{
-			EmailExtractor.NntpEntry nntpEntry = (EmailExtractor.NntpEntry)this.EmailGrid.SelectedRows[0].DataBoundItem;
+			EmailExtractor.NntpEntry nntpEntry = (EmailExtractor.NntpEntry)this.ServerGrid.SelectedRows[0].DataBoundItem;
 			nntpEntry.Active = false;
 
 			NntpServerInfo serverInfo = (NntpServerInfo)(nntpEntry.Tag);
@@ -1116,19 +1116,19 @@ public sealed partial class MainForm : Form {
 
 			AppConfig.Save();
 
-			this.menuBindingSource.ResetCurrentItem();
+			this.serverBindingSource.ResetCurrentItem();
 			this.RefreshApp();
 		}
 	}
 
 	private void RemoveSelectedServer(object sender, EventArgs e)
 	{
-		if (this.EmailGrid.SelectedRows.Count > 0)
+		if (this.ServerGrid.SelectedRows.Count > 0)
 		{
 			if (DialogResult.No == MessageBox.Show(this,"Are you sure you want to remove the selected intem?","Question",MessageBoxButtons.YesNo,MessageBoxIcon.Asterisk))
 				return;
 
-			EmailExtractor.NntpEntry nntpEntry = (EmailExtractor.NntpEntry)this.EmailGrid.SelectedRows[0].DataBoundItem;
+			EmailExtractor.NntpEntry nntpEntry = (EmailExtractor.NntpEntry)this.ServerGrid.SelectedRows[0].DataBoundItem;
 			NntpServerInfo serverInfo = (NntpServerInfo)nntpEntry.Tag;
 			// The server is keyed by its NewsServer in NNTPServers. The next line separately
 			// removes the row's entry from the list ResultStore hands out.
@@ -1136,7 +1136,7 @@ public sealed partial class MainForm : Form {
 			ResultStore.Servers().Remove(nntpEntry);
 
 			// Refresh state text views
-			this.entryCountLabel.Text = this.EmailGrid.Rows.Count.ToString();
+			this.serverCountLabel.Text = this.ServerGrid.Rows.Count.ToString();
 
 			RefreshApp();
 		}
@@ -1144,10 +1144,10 @@ public sealed partial class MainForm : Form {
 
 	private void HandleServerGridMouseDown(object sender,MouseEventArgs e)
 	{
-		System.Windows.Forms.DataGridView.HitTestInfo testInfo = this.EmailGrid.HitTest(e.X,e.Y);
+		System.Windows.Forms.DataGridView.HitTestInfo testInfo = this.ServerGrid.HitTest(e.X,e.Y);
 		if (testInfo.RowIndex != -1)
 		{
-			System.Windows.Forms.DataGridViewRow row = this.EmailGrid.Rows[testInfo.RowIndex];
+			System.Windows.Forms.DataGridViewRow row = this.ServerGrid.Rows[testInfo.RowIndex];
 			row.Selected = true;
 
 			System.Windows.Forms.DataGridViewCheckBoxCell cell  = (DataGridViewCheckBoxCell)row.Cells[0];
@@ -1167,34 +1167,34 @@ public sealed partial class MainForm : Form {
 				NntpServerInfo serverInfo = (NntpServerInfo)(nntpEntry.Tag);
 				serverInfo.active = !value;
 
-				this.menuBindingSource.ResetCurrentItem();
+				this.serverBindingSource.ResetCurrentItem();
 				AppConfig.Save();
 			}
 			else
 			{
 				if (e.Button == MouseButtons.Right)
 				{
-					// A ticked server enables only removeNntpMenuItem, and an unticked one enables
+					// A ticked server enables only uncheckNntpMenuItem, and an unticked one enables
 					// only checkNntpMenuItem.
 					if (value)
 					{
 						this.checkNntpMenuItem.Enabled = false;
-						this.removeNntpMenuItem.Enabled = true;
+						this.uncheckNntpMenuItem.Enabled = true;
 					}
 					else
 					{
 						this.checkNntpMenuItem.Enabled = true;
-						this.removeNntpMenuItem.Enabled = false;
+						this.uncheckNntpMenuItem.Enabled = false;
 					}
 
-					this.EmailGrid.ContextMenuStrip = nntpContextMenu;
+					this.ServerGrid.ContextMenuStrip = nntpContextMenu;
 				}
 			}	
 		}
 		else
 		{
 			// Clicking outside any row detaches the menu, so no context menu opens there.
-			this.EmailGrid.ContextMenuStrip = null;
+			this.ServerGrid.ContextMenuStrip = null;
 		}
 
 		RefreshApp();
@@ -1202,8 +1202,8 @@ public sealed partial class MainForm : Form {
 	
 	/// <summary>
 	/// Works like HandleServerGridMouseDown, but on GroupGrid it flips the GroupEntry's active
-	/// and uses emailContextMenu. In that menu, deleteEmailMenuItem is enabled for ticked rows and
-	/// copyEmailMenuItem for unticked ones.
+	/// and uses groupContextMenu. In that menu, uncheckGroupMenuItem is enabled for ticked rows and
+	/// checkGroupMenuItem for unticked ones.
 	/// </summary>
 	private void HandleGroupGridMouseDown(object sender, MouseEventArgs e)
 	{
@@ -1227,7 +1227,7 @@ public sealed partial class MainForm : Form {
 				groupEntry.active = !value;
 
 				AppConfig.Save();
-				this.emailBindingSource.ResetCurrentItem();
+				this.groupBindingSource.ResetCurrentItem();
 			}
 			else
 			{
@@ -1235,16 +1235,16 @@ public sealed partial class MainForm : Form {
 				{
 					if (value)
 					{
-						this.copyEmailMenuItem.Enabled = false;
-						this.deleteEmailMenuItem.Enabled = true;
+						this.checkGroupMenuItem.Enabled = false;
+						this.uncheckGroupMenuItem.Enabled = true;
 					}
 					else
 					{
-						this.copyEmailMenuItem.Enabled = true;
-						this.deleteEmailMenuItem.Enabled = false;
+						this.checkGroupMenuItem.Enabled = true;
+						this.uncheckGroupMenuItem.Enabled = false;
 					}
 
-					this.GroupGrid.ContextMenuStrip = emailContextMenu;
+					this.GroupGrid.ContextMenuStrip = groupContextMenu;
 				}
 			}	
 		}

@@ -19,10 +19,10 @@ public sealed class LicenceTests : UiTest
 	public void SavingNeedsAddressesAndThenARegistration()
 	{
 		Open();
-		Click("nntpStopButton");
+		Click("saveEmailsButton");
 		Assert.Equal("All email address list is empty.", Boxes.Single());
 		ResultStore.NntpEmails().Add(new EmailExtractor.EmailEntry());
-		Click("nntpStopButton");
+		Click("saveEmailsButton");
 		Assert.IsType<RegistrationForm>(opened);
 	}
 

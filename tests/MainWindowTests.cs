@@ -21,7 +21,7 @@ public sealed class MainWindowTests : UiTest
 				return;
 			}
 			check.Stop();
-			servers = ((BindingSource)Get<DataGridView>("EmailGrid").DataSource).List;
+			servers = ((BindingSource)Get<DataGridView>("ServerGrid").DataSource).List;
 			groups = ((BindingSource)Get<DataGridView>("GroupGrid").DataSource).List;
 			tabs = Find<TabControl>(Form).TabCount;
 			Form.Close();

@@ -6,7 +6,7 @@ using Xunit;
 
 public sealed class ServerListTests : UiTest
 {
-	private DataGridView Servers { get { return Get<DataGridView>("EmailGrid"); } }
+	private DataGridView Servers { get { return Get<DataGridView>("ServerGrid"); } }
 	private DataGridView Groups { get { return Get<DataGridView>("GroupGrid"); } }
 
 	private static NntpServerInfo AddServer(string host, params string[] groups)
@@ -39,7 +39,7 @@ public sealed class ServerListTests : UiTest
 			Find<TextBox>(dialog).Text = "news.example";
 			ok.PerformClick();
 		};
-		Click("gridRefreshButton");
+		Click("addServerButton");
 		Assert.Equal("Please enter the news server's host name.", Boxes.Single());
 		Assert.Equal("news.example:119", AppConfig.Load().NNTPServers.Select(server => server.NewsServer + ":" + server.Port).Single());
 		Assert.Equal("news.example", Servers.Rows[0].Cells[1].Value);
@@ -58,7 +58,7 @@ public sealed class ServerListTests : UiTest
 
 		MouseDown(Servers, 1, 1, MouseButtons.Right);
 		ToolStripMenuItem enable = Get<ToolStripMenuItem>("checkNntpMenuItem");
-		ToolStripMenuItem disable = Get<ToolStripMenuItem>("removeNntpMenuItem");
+		ToolStripMenuItem disable = Get<ToolStripMenuItem>("uncheckNntpMenuItem");
 		Assert.True(enable.Enabled && !disable.Enabled);
 		Click(enable);
 		Assert.True(second.active && (bool)Servers.Rows[1].Cells[0].Value);
@@ -67,23 +67,23 @@ public sealed class ServerListTests : UiTest
 		Click(disable);
 		Assert.False(second.active);
 
-		Click("gridSaveButton");
+		Click("selectAllServersButton");
 		Assert.Equal("xx", Active(AppConfig.AppContext.NNTPServers));
-		Click("gridExportButton");
+		Click("deselectAllServersButton");
 		Assert.Equal("--", Active(AppConfig.AppContext.NNTPServers));
 
 		MouseDown(Servers, 1, 0, MouseButtons.Left);
 		Answer = DialogResult.No;
-		Click("gridClearButton");
+		Click("deleteServersButton");
 		Assert.Equal(2, Servers.Rows.Count);
 		Answer = DialogResult.Yes;
-		Click("gridClearButton");
+		Click("deleteServersButton");
 		Assert.Same(first, AppConfig.Load().NNTPServers.Count == 1 ? AppConfig.AppContext.NNTPServers.Single() : null);
 
 		MouseDown(Servers, 0, 1, MouseButtons.Right);
 		Click(Get<ContextMenuStrip>("nntpContextMenu").Items[2]);
 		Assert.Empty(AppConfig.AppContext.NNTPServers);
-		Assert.Equal("0", Get<Label>("entryCountLabel").Text);
+		Assert.Equal("0", Get<Label>("serverCountLabel").Text);
 	}
 
 	[Fact]
@@ -102,28 +102,28 @@ public sealed class ServerListTests : UiTest
 			Find<TextBox>(dialog).Text = "g3";
 			((Button)dialog.AcceptButton).PerformClick();
 		};
-		Click("resultsStartButton");
+		Click("addGroupButton");
 		Assert.Equal("g1 g2 g3", string.Join(" ", AppConfig.Load().NNTPServers[0].Groups.Select(group => group.NewsGroup)));
 		Assert.Equal(3, Groups.Rows.Count);
 
 		MouseDown(Groups, 0, 0, MouseButtons.Left);
 		Assert.Equal("x--", Active(server.Groups));
 		MouseDown(Groups, 1, 0, MouseButtons.Right);
-		Click(Get<ToolStripMenuItem>("copyEmailMenuItem"));
+		Click(Get<ToolStripMenuItem>("checkGroupMenuItem"));
 		Assert.Equal("xx-", Active(AppConfig.Load().NNTPServers[0].Groups));
 		MouseDown(Groups, 1, 0, MouseButtons.Right);
-		Click(Get<ToolStripMenuItem>("deleteEmailMenuItem"));
+		Click(Get<ToolStripMenuItem>("uncheckGroupMenuItem"));
 		Assert.Equal("x--", Active(server.Groups));
-		Click("resultsSaveButton");
+		Click("selectAllGroupsButton");
 		Assert.Equal("xxx", Active(server.Groups));
-		Click("resultsClearButton");
+		Click("deselectAllGroupsButton");
 		Assert.Equal("---", Active(server.Groups));
 
 		MouseDown(Groups, 1, 0, MouseButtons.Left);
-		Click("resultsStopButton");
+		Click("deleteGroupsButton");
 		Assert.Equal("g1 g3", string.Join(" ", AppConfig.Load().NNTPServers[0].Groups.Select(group => group.NewsGroup)));
 		MouseDown(Groups, 0, 1, MouseButtons.Left);
-		Click(Get<ContextMenuStrip>("emailContextMenu").Items[2]);
+		Click(Get<ContextMenuStrip>("groupContextMenu").Items[2]);
 		Assert.Equal("g3", server.Groups.Single().NewsGroup);
 		Assert.Equal("1", Get<Label>("groupCountLabel").Text);
 	}
@@ -137,7 +137,7 @@ public sealed class ServerListTests : UiTest
 		File.Move(list, list + ".away");
 		try
 		{
-			Click("gridLoadButton");
+			Click("loadServersButton");
 		}
 		finally
 		{
@@ -146,7 +146,7 @@ public sealed class ServerListTests : UiTest
 		Assert.Equal(ResourceStrings.Get(-1138358593), Boxes[0]);
 		Assert.StartsWith(ResourceStrings.Get(-1138360014), Boxes[1]);
 		Assert.Equal("old.example", AppConfig.AppContext.NNTPServers.Single().NewsServer);
-		Click("gridLoadButton");
+		Click("loadServersButton");
 		Assert.Equal("localhost:119", AppConfig.Load().NNTPServers.Select(server => server.NewsServer + ":" + server.Port).Single());
 		Assert.Equal("localhost", Servers.Rows[0].Cells[1].Value);
 	}
@@ -161,7 +161,7 @@ public sealed class ServerListTests : UiTest
 		account.User = "alice";
 		AppConfig.AppContext.mAccounts.Add(account);
 		Open();
-		Click("gridSaveButton");
+		Click("selectAllServersButton");
 		Form.Close();
 
 		AppConfig.AppContext = AppConfig.Load();
@@ -183,18 +183,18 @@ public sealed class ServerListTests : UiTest
 		AddServer("a.example", "g1", "g2");
 		AddServer("b.example");
 		Open();
-		string[] serverButtons = { "gridSaveButton", "gridExportButton", "gridClearButton" };
-		string[] groupButtons = { "resultsSaveButton", "resultsClearButton", "resultsStopButton" };
+		string[] serverButtons = { "selectAllServersButton", "deselectAllServersButton", "deleteServersButton" };
+		string[] groupButtons = { "selectAllGroupsButton", "deselectAllGroupsButton", "deleteGroupsButton" };
 		Assert.Equal("x-- x--", States(serverButtons) + " " + States(groupButtons));
 		MouseDown(Servers, 0, 0, MouseButtons.Left);
 		MouseDown(Groups, 0, 0, MouseButtons.Left);
 		Assert.Equal("xxx xxx", States(serverButtons) + " " + States(groupButtons));
-		Click("gridSaveButton");
-		Click("resultsSaveButton");
+		Click("selectAllServersButton");
+		Click("selectAllGroupsButton");
 		Assert.Equal("-xx -xx", States(serverButtons) + " " + States(groupButtons));
 		MouseDown(Servers, 1, 1, MouseButtons.Left);
 		Assert.Equal("---", States(groupButtons));
-		Click("gridClearButton");
+		Click("deleteServersButton");
 		Assert.Equal("---", States(serverButtons));
 	}
 

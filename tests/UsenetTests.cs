@@ -24,8 +24,8 @@ public sealed class UsenetTests : UiTest
 
 	private void Search()
 	{
-		Click("nntpCheckButton");
-		Pump(() => Get<Button>("nntpCheckButton").Text == "&Search");
+		Click("searchButton");
+		Pump(() => Get<Button>("searchButton").Text == "&Search");
 	}
 
 	private static string[] Found()
@@ -38,7 +38,7 @@ public sealed class UsenetTests : UiTest
 	{
 		NntpServerInfo server = AddServer("localhost", 119, "test.alpha");
 		Open();
-		Click("resultsRefreshButton");
+		Click("retrieveGroupsButton");
 		Assert.StartsWith("Group(s) are exist", Boxes.Single());
 		string[] groups = ResultStore.Groups().Select(row => row.NewsGroup).ToArray();
 		Assert.Contains("test.alpha", groups);
@@ -84,7 +84,7 @@ public sealed class UsenetTests : UiTest
 		ListChangedEventHandler stop = (sender, e) =>
 		{
 			if (e.ListChangedType == ListChangedType.ItemAdded)
-				Click("nntpCheckButton");
+				Click("searchButton");
 		};
 		ResultStore.NntpEmails().ListChanged += stop;
 		try
@@ -97,7 +97,7 @@ public sealed class UsenetTests : UiTest
 		}
 		Assert.Equal(new[] { "1 alice@example.org localhost#test.alpha" }, Found());
 		Assert.Equal("Server Test Stopped.", Boxes.Single());
-		Click("nntpClearButton");
+		Click("resetButton");
 		Assert.Empty(ResultStore.NntpEmails());
 	}
 
@@ -107,9 +107,9 @@ public sealed class UsenetTests : UiTest
 		AddServer("localhost", 119).Groups.Add(new GroupEntry("test.alpha"));
 		AddServer("localhost", 119, "test.alpha").active = false;
 		Open();
-		Click("nntpCheckButton");
+		Click("searchButton");
 		Assert.Equal(ResourceStrings.Get(-1138358388), Boxes.Single());
-		Assert.Equal("&Search", Get<Button>("nntpCheckButton").Text);
+		Assert.Equal("&Search", Get<Button>("searchButton").Text);
 	}
 
 	[Fact]
