@@ -86,11 +86,11 @@ public sealed partial class MainForm
 		Load += delegate { RefreshApp(); };
 		// Ticks and removals that don't save at once are kept when the window closes. The group rows
 		// stop following the server selection then: under Mono, the message pump in
-		// UpdateAfterNewEntry would take the closing window's request to quit.
+		// ShowSelectedServerGroups would take the closing window's request to quit.
 		FormClosed += delegate
 		{
 			AppConfig.Save();
-			ServerGrid.SelectionChanged -= newsGroupManger_SelectionChanged;
+			ServerGrid.SelectionChanged -= ServerGrid_SelectionChanged;
 		};
 	}
 
@@ -105,14 +105,14 @@ public sealed partial class MainForm
 		uncheckNntpMenuItem = NewItem("Disable", DisableSelectedServer);
 		nntpContextMenu = new ContextMenuStrip(components);
 		nntpContextMenu.Items.AddRange(new ToolStripItem[] { checkNntpMenuItem, uncheckNntpMenuItem, NewItem("Remove", RemoveSelectedServer) });
-		checkGroupMenuItem = NewItem("Enable", enableNewsGroupButton_Click);
-		uncheckGroupMenuItem = NewItem("Disable", disableNewsGroupButton_Click);
+		checkGroupMenuItem = NewItem("Enable", EnableSelectedGroup);
+		uncheckGroupMenuItem = NewItem("Disable", DisableSelectedGroup);
 		groupContextMenu = new ContextMenuStrip(components);
 		groupContextMenu.Items.AddRange(new ToolStripItem[] { checkGroupMenuItem, uncheckGroupMenuItem, NewItem("Remove", DeleteSelectedGroup) });
 
 		ServerGrid = NewGrid(serverBindingSource, "Active", "", "NewsServer", "Server", "Port", "Port");
 		ServerGrid.MouseDown += HandleServerGridMouseDown;
-		ServerGrid.SelectionChanged += newsGroupManger_SelectionChanged;
+		ServerGrid.SelectionChanged += ServerGrid_SelectionChanged;
 		GroupGrid = NewGrid(groupBindingSource, "Active", "", "NewsGroup", "Group");
 		GroupGrid.MouseDown += HandleGroupGridMouseDown;
 		accountGrid = NewGrid(accountBindings, "Active", "", "ServerName", "Server", "UserName", "User");

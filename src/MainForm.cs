@@ -234,10 +234,10 @@ public sealed partial class MainForm : Form {
 			// Shows the wait label and locks the other grids' buttons until RunNntpSearch restores
 			// them at the end.
 			SetWaitVisible(true);
-			SetNntpStopEnabled(false);
+			SetSaveEmailsEnabled(false);
 			SetNntpClearEnabled(false);
 			SetGridButtonsEnabled(false);
-			SetResultsButtonsEnabled(false);
+			SetGroupButtonsEnabled(false);
 
 			thread = new Thread(new ThreadStart(RunNntpSearch));
 			// As a background thread, it does not keep the process alive if the form closes
@@ -324,10 +324,10 @@ public sealed partial class MainForm : Form {
 		Application.DoEvents();
 
 		SetWaitVisible(false);
-		SetNntpStopEnabled(true);
+		SetSaveEmailsEnabled(true);
 		SetNntpClearEnabled(true);
 		SetGridButtonsEnabled(true);
-		SetResultsButtonsEnabled(true);
+		SetGroupButtonsEnabled(true);
 
 		// If stopRequested is still true here, the run ended because Stop was requested rather than
 		// because every server was finished.
@@ -356,9 +356,9 @@ public sealed partial class MainForm : Form {
 		deselectAllServersButton.Enabled = enabled;
 		loadServersButton.Enabled = enabled;
 	}
-	private void SetResultsButtonsEnabled(bool enabled) {
+	private void SetGroupButtonsEnabled(bool enabled) {
 		if (this.InvokeRequired) {
-			this.Invoke(new MethodInvoker(delegate { SetResultsButtonsEnabled(enabled); }));
+			this.Invoke(new MethodInvoker(delegate { SetGroupButtonsEnabled(enabled); }));
 			return;
 		}
 		addGroupButton.Enabled = enabled;
@@ -374,9 +374,9 @@ public sealed partial class MainForm : Form {
 		}
 		resetButton.Enabled = enabled;
 	}
-	private void SetNntpStopEnabled(bool enabled) {
+	private void SetSaveEmailsEnabled(bool enabled) {
 		if (this.InvokeRequired) {
-			this.Invoke(new MethodInvoker(delegate { SetNntpStopEnabled(enabled); }));
+			this.Invoke(new MethodInvoker(delegate { SetSaveEmailsEnabled(enabled); }));
 			return;
 		}
 		saveEmailsButton.Enabled = enabled;
@@ -437,9 +437,9 @@ public sealed partial class MainForm : Form {
 				saveRegisterForm.ShowDialog(this);
 				return;
 			}
-			var saveAdverice = new AccountListDialog();
-			saveAdverice.extractedEmails = ResultStore.NntpEmails();
-			saveAdverice.ShowDialog(this);
+			var saveDialog = new AccountListDialog();
+			saveDialog.extractedEmails = ResultStore.NntpEmails();
+			saveDialog.ShowDialog(this);
 			return;
 		}
 		var msg = "All email address list is empty.";
@@ -548,7 +548,7 @@ public sealed partial class MainForm : Form {
 			AppConfig.AppContext.NNTPServers = servers;
 			RefreshNntpServers();
 			// Rebuilds the group rows for whichever server row is now selected.
-			UpdateAfterNewEntry();
+			ShowSelectedServerGroups();
 			RefreshApp();
 		} finally {
 			this.Cursor = Cursors.Default;
@@ -775,7 +775,7 @@ public sealed partial class MainForm : Form {
 				}
 				server.Groups = groups;
 				AppConfig.Save();
-				UpdateAfterNewEntry();
+				ShowSelectedServerGroups();
 				RefreshApp();
 			}
 		} finally {
@@ -904,12 +904,12 @@ public sealed partial class MainForm : Form {
 	/// GroupEntry, and rebinds groupBindingSource to the new list. Without a selection the rows are
 	/// left as they were.
 	/// </summary>
-	private void UpdateAfterNewEntry() {
+	private void ShowSelectedServerGroups() {
 		NntpServerInfo server;
 		GroupList<EmailExtractor.NntpEntry> list;
 
 		if (this.InvokeRequired) {
-			this.Invoke(new MethodInvoker(UpdateAfterNewEntry));
+			this.Invoke(new MethodInvoker(ShowSelectedServerGroups));
 			return;
 		}
 		if (ServerGrid.SelectedRows.Count > 0) {
@@ -941,17 +941,17 @@ public sealed partial class MainForm : Form {
 		Application.DoEvents();
 	}
 
-	private void newsGroupManger_SelectionChanged(object sender, EventArgs e) {
-		UpdateAfterNewEntry();
+	private void ServerGrid_SelectionChanged(object sender, EventArgs e) {
+		ShowSelectedServerGroups();
 	}
 
-	#region newsGroupMangerDataGridView
+	#region GroupGrid
 
 	/// <summary>
 	/// Enables the selected group in both its row and its GroupEntry, saves the configuration,
 	/// refreshes only that row, and then recounts the button states.
 	/// </summary>
-	private void enableNewsGroupButton_Click(object sender, EventArgs e) {
+	private void EnableSelectedGroup(object sender, EventArgs e) {
 		if (GroupGrid.SelectedRows.Count > 0) {
 			EmailExtractor.NntpEntry entry =
 				(EmailExtractor.NntpEntry)GroupGrid.SelectedRows[0].DataBoundItem;
@@ -968,7 +968,7 @@ public sealed partial class MainForm : Form {
 	/// Mirrors the enable handler, writing false to the row, the GroupEntry and the saved
 	/// configuration.
 	/// </summary>
-	private void disableNewsGroupButton_Click(object sender, EventArgs e) {
+	private void DisableSelectedGroup(object sender, EventArgs e) {
 		if (GroupGrid.SelectedRows.Count > 0) {
 			EmailExtractor.NntpEntry entry =
 				(EmailExtractor.NntpEntry)GroupGrid.SelectedRows[0].DataBoundItem;
