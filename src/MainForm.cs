@@ -7,8 +7,6 @@
  * stop request and emailTable holds the addresses already seen, so resetSearch must clear both
  * before each run.
  */
-#pragma warning disable 109
-
 using System;
 using System.Diagnostics;
 using System.IO;
@@ -403,7 +401,7 @@ public sealed partial class MainForm : Form {
 			try {
 				matches = EmailParsing.Matches(e.From);
 				if (matches.Count > 0) {
-					email = matches[0].Value.ToString().ToLower().Trim();
+					email = matches[0].Value.ToLower().Trim();
 					source = e.NewsServer + '#' + e.NewsGroup;
 
 					// Excluded addresses are never put in emailTable, so every later header carrying
@@ -1155,7 +1153,6 @@ public sealed partial class MainForm : Form {
 			// with Active = false and active = false after a left click on its box.
 			bool     value = bool.Parse(cell.Value.ToString());
 
-			NntpServerInfo rowServerInfo = (NntpServerInfo)row.Tag;
 
 			// Only a left click on column 0 toggles the row. A left click on another column only
 			// selects it.
@@ -1216,7 +1213,6 @@ public sealed partial class MainForm : Form {
 			System.Windows.Forms.DataGridViewCheckBoxCell cell  =(DataGridViewCheckBoxCell)row.Cells[0];
 			bool     value = bool.Parse(cell.Value.ToString());
 
-			GroupEntry rowGroupEntry = (GroupEntry)row.Tag;
 
 			if (e.Button==MouseButtons.Left && testInfo.ColumnIndex == 0)
 			{
@@ -1397,8 +1393,8 @@ public sealed partial class MainForm : Form {
 								// document. Its Major and Minor attributes must parse as integers,
 								// or the inner catch shows errorMsg.
 								XmlElement nodeVersion = (XmlElement)doc.SelectSingleNode("//Version");
-								int major = int.Parse(nodeVersion.GetAttribute("Major").ToString());
-								int minor = int.Parse(nodeVersion.GetAttribute("Minor").ToString());
+								int major = int.Parse(nodeVersion.GetAttribute("Major"));
+								int minor = int.Parse(nodeVersion.GetAttribute("Minor"));
 								
 								XmlElement nodeText = (XmlElement)doc.SelectSingleNode("//Text");
 								string text = nodeText.InnerText;
@@ -1476,4 +1472,3 @@ public sealed partial class MainForm : Form {
 		base.Dispose(disposing);
 	}
 }
-#pragma warning restore 109
