@@ -16,7 +16,7 @@ public sealed class AccountScanner
 	private CountCallback ReportItem;
 	private MailCallback ReportData;
 	private StatusCallback ReportString;
-	private HeartbeatCallback ReportException;
+	private HeartbeatCallback ReportHeartbeat;
 
 	public delegate void CountCallback(int iVal);
 	public delegate void MailCallback(ExtractionResult email_data);
@@ -118,16 +118,16 @@ public sealed class AccountScanner
 		} while (oldHandler != System.Threading.Interlocked.CompareExchange<StatusCallback>(ref ReportString, newHandler, oldHandler));
 	}
 
-	// ReportException
+	// ReportHeartbeat
 	public void AddHeartbeat(HeartbeatCallback func)
 	{
 		HeartbeatCallback oldHandler;
 		HeartbeatCallback newHandler;
 		do
 		{
-			oldHandler = ReportException;
+			oldHandler = ReportHeartbeat;
 			newHandler = (HeartbeatCallback)Delegate.Combine(oldHandler, func);
-		} while (oldHandler != System.Threading.Interlocked.CompareExchange<HeartbeatCallback>(ref ReportException, newHandler, oldHandler));
+		} while (oldHandler != System.Threading.Interlocked.CompareExchange<HeartbeatCallback>(ref ReportHeartbeat, newHandler, oldHandler));
 	}
 
 	public void RemoveHeartbeat(HeartbeatCallback func)
@@ -136,10 +136,10 @@ public sealed class AccountScanner
 		HeartbeatCallback newHandler;
 		do
 		{
-			oldHandler = ReportException;
+			oldHandler = ReportHeartbeat;
 			newHandler = (HeartbeatCallback)Delegate.Remove(oldHandler, func);
 
-		} while (oldHandler != System.Threading.Interlocked.CompareExchange<HeartbeatCallback>(ref ReportException, newHandler, oldHandler));
+		} while (oldHandler != System.Threading.Interlocked.CompareExchange<HeartbeatCallback>(ref ReportHeartbeat, newHandler, oldHandler));
 	}
 
 
@@ -215,9 +215,9 @@ public sealed class AccountScanner
 	{
 		try
 		{
-			if (this.ReportException != null)
+			if (this.ReportHeartbeat != null)
 			{
-				this.ReportException();
+				this.ReportHeartbeat();
 			}
 		}
 		catch { }

@@ -105,7 +105,7 @@ public sealed class EmailParsing
 		}
 	}
 
-	public static bool IsValidEmail(String strInput)
+	public static bool HasKeyword(String strInput)
 	{
 		return check_keyword.Match(strInput).Success;
 	}
