@@ -282,7 +282,7 @@ public sealed partial class MainForm : Form {
 						// during connect, and the loop moves on to the next server.
 						lib = new ScanSession();
 						try {
-							lib.addEachNnthdrReceivedHandler(
+							lib.addHeaderReceivedHandler(
 								new ProgressHandler(OnArticleHeaderReceived));
 
 							lib.initialize(

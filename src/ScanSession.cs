@@ -23,7 +23,7 @@ public sealed class ScanSession
 	private ProgressHandler headerReceived;
 	private ParsedArgsEventHandler groupReceived;
 
-	public void addEachNnthdrReceivedHandler(ProgressHandler handler)
+	public void addHeaderReceivedHandler(ProgressHandler handler)
 	{
 		headerReceived += handler;
 	}
